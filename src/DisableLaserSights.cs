@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// Turns off every laser sight under this object, inactive ones included, and sets the line width
+/// to 0.075 on each.
+/// </summary>
+public class DisableLaserSights : MonoBehaviour
+{
+    private LineRenderer lr;
+
+    public void DisableLS()
+    {
+        LaserSightScript[] lss = GetComponentsInChildren<LaserSightScript>(true);
+
+        foreach (var ls in lss)
+        {
+            ls.enabled = false;
+            lr = ls.GetComponent<LineRenderer>();
+            if (lr != null)
+            {
+                lr.startWidth = 0.075f;
+                lr.endWidth = 0.075f;
+            }
+        }
+    }
+}
