@@ -1,5 +1,4 @@
 using Assets.Scripts.Common;
-using Assets.Scripts.GameMode;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -22,7 +22,7 @@ public class NetworkKillMsgVisualizer : MonoBehaviour
     private int playersCount;
     private string killerName;
     private string killedName;
-    KillMessage.KillerNameType killerType;
+    NetworkMsgVisualizer.SenderType killerType;
 
     void Awake()
     {
@@ -50,28 +50,28 @@ public class NetworkKillMsgVisualizer : MonoBehaviour
                     // ally.
                     if (killedTeamId == PlayerSpawner.TeamId)
                     {
-                        killerType = KillMessage.KillerNameType.Enemy;
+                        killerType = NetworkMsgVisualizer.SenderType.Enemy;
                     }
                     else
                     {
-                        killerType = KillMessage.KillerNameType.Ally;
+                        killerType = NetworkMsgVisualizer.SenderType.Ally;
                     }
                 }
                 else
                 {
-                    killerType = KillMessage.KillerNameType.Neutral;
+                    killerType = NetworkMsgVisualizer.SenderType.Neutral;
                 }
                
                 break;
             case KillMessage.KillMessageType.MyFrag:
                 killRowPrefab = killRowPrefabMyFrag;
                 killMessagePanel = killMessagePanelPlayer;
-                killerType = KillMessage.KillerNameType.Ally;
+                killerType = NetworkMsgVisualizer.SenderType.Ally;
                 break;
             case KillMessage.KillMessageType.MeFragged:
                 killRowPrefab = killRowPrefabMeFragged;
                 killMessagePanel = killMessagePanelPlayer;
-                killerType = KillMessage.KillerNameType.Enemy;
+                killerType = NetworkMsgVisualizer.SenderType.Enemy;
                 break;
         }
 
