@@ -710,8 +710,8 @@ public class GameManager : UIManager
         timerPanel = GameObject.Find("TimerGroup");
         if (timerPanel != null)
         {
-            timerPanel.SetActive(false);
             timerText = timerPanel.GetComponentInChildren<Text>();
+            timerPanel.SetActive(false);
         }
         playerSpawner = ObjectFinder.GetPlayerSpawner();
         adManager = FindObjectOfType<AdManager>();
