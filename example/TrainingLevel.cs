@@ -118,6 +118,15 @@ public static class TrainingLevel
     /// </summary>
     public static void Build()
     {
+        Build(null);
+    }
+
+    /// <summary>
+    /// The scene with more under the GameManager: beforeWake gets its object while the scene is
+    /// still asleep (tests add the screens and panels of other modes there).
+    /// </summary>
+    public static void Build(System.Action<GameObject> beforeWake)
+    {
         roots.Clear();
 
         GameObject mainCamera = Root("Main Camera");
@@ -195,6 +204,10 @@ public static class TrainingLevel
         timers.restartButton = restartButton;
         timers.restartTimerText = restartTimerText;
 
+        if (beforeWake != null)
+        {
+            beforeWake(ui);
+        }
         foreach (GameObject root in roots)
         {
             root.SetActive(true);

@@ -78,8 +78,13 @@ public class NetworkAgent : PunBehaviour, IPunObservable
 
     void OnEnable()
     {
-        // A pooled character dies again after it is spawned anew.
+        // A pooled character dies again after it is spawned anew, and comes back at full health
+        // (CharacterStats sets its health up once per instance).
         destroyed = false;
+        if (characterStats != null && characterStats.currentHealth <= 0)
+        {
+            characterStats.SetAlive(1f);
+        }
     }
 
     public string PlayerName()
