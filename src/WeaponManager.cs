@@ -192,6 +192,7 @@ public class WeaponManager : MonoBehaviour {
 			if (slot.weaponType == weaponType)
 			{
 				activeWeaponSlot = slot;
+				activeWeaponType = weaponType;
 				slot.EnableSlot(true);
 				activeShooters = slot.shooters;
 				activeWeaponNum = slot.weaponNum;
