@@ -6,12 +6,9 @@ using UnityEngine.SceneManagement;
 
 public enum DisconnectCause
 {
-    ExceptionOnConnect,
     Exception,
     DisconnectByServerTimeout,
-    DisconnectByClientTimeout,
-    DisconnectByServerLogic,
-    MaxCcuReached
+    DisconnectByClientTimeout
 }
 
 public static class PhotonNetwork
@@ -28,11 +25,10 @@ public static class PhotonNetwork
     static bool connectedOnline;
     static int lastViewId;
 
-    public static string gameVersion { get; set; }
     public static bool automaticallySyncScene { get; set; }
 
     /// <summary>This client's player; its ID is 1 in a room and -1 outside one.</summary>
-    public static PhotonPlayer player { get; private set; } = new PhotonPlayer(-1, "");
+    public static PhotonPlayer player { get; } = new PhotonPlayer(-1, "");
 
     public static Room room { get; private set; }
     public static bool insideLobby { get; private set; }
@@ -112,7 +108,6 @@ public static class PhotonNetwork
             Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while disconnected.");
             return false;
         }
-        PhotonNetwork.gameVersion = gameVersion;
         connectedOnline = true;
         Send(pb => pb.OnConnectedToMaster());
         return true;
@@ -264,7 +259,7 @@ public static class PhotonNetwork
     }
 
     /// <summary>In a room: a clone of the prefab registered under that name, with a PhotonView owned by this player.</summary>
-    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data = null)
+    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
     {
         if (!inRoom)
         {

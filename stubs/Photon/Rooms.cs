@@ -44,14 +44,17 @@ public class Room : RoomInfo
         IsOpen = options.IsOpen;
         IsVisible = options.IsVisible;
         CustomProperties = new Hashtable();
-        Merge(CustomProperties, options.CustomRoomProperties);
+        if (options.CustomRoomProperties != null)
+        {
+            foreach (KeyValuePair<object, object> pair in options.CustomRoomProperties)
+            {
+                if (pair.Value != null)
+                {
+                    CustomProperties[pair.Key] = pair.Value;
+                }
+            }
+        }
         propertiesListedInLobby = options.CustomRoomPropertiesForLobby ?? new string[0];
-    }
-
-    /// <summary>Merges the given properties into CustomProperties; a null value removes its key.</summary>
-    public void SetCustomProperties(Hashtable propertiesToSet)
-    {
-        Merge(CustomProperties, propertiesToSet);
     }
 
     internal void AddPlayer(PhotonPlayer player)
@@ -84,24 +87,5 @@ public class Room : RoomInfo
             }
         }
         return info;
-    }
-
-    internal static void Merge(Hashtable target, Hashtable propertiesToSet)
-    {
-        if (propertiesToSet == null)
-        {
-            return;
-        }
-        foreach (KeyValuePair<object, object> pair in propertiesToSet)
-        {
-            if (pair.Value == null)
-            {
-                target.Remove(pair.Key);
-            }
-            else
-            {
-                target[pair.Key] = pair.Value;
-            }
-        }
     }
 }

@@ -1,9 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.AndroidJavaObject, AndroidJavaClass): no Java here; each request is written to the log.
-using System;
-
 namespace UnityEngine
 {
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         readonly string className;
 
@@ -54,15 +52,6 @@ namespace UnityEngine
                 parts[i] = o != null ? o.className : (args[i] == null ? "null" : args[i].ToString());
             }
             return string.Join(", ", parts);
-        }
-
-        public override string ToString()
-        {
-            return className;
-        }
-
-        public void Dispose()
-        {
         }
     }
 

@@ -41,7 +41,7 @@ namespace UnityEngine
             get { return OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : RuntimePlatform.LinuxPlayer; }
         }
 
-        public static int targetFrameRate { get; set; } = -1;
+        public static int targetFrameRate { get; set; }
 
         public static void OpenURL(string url)
         {
@@ -64,16 +64,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
-        Escape = 27,
-        Space = 32,
-        UpArrow = 273,
-        DownArrow = 274,
-        RightArrow = 275,
-        LeftArrow = 276
+        Escape = 27
     }
 
     // Keys come from Engine.SetKey; the host sets mousePosition and touchCount directly.

@@ -74,19 +74,12 @@ namespace UnityEngine
     public struct GradientAlphaKey
     {
         public float alpha;
-        public float time;
-
-        public GradientAlphaKey(float alpha, float time)
-        {
-            this.alpha = alpha;
-            this.time = time;
-        }
     }
 
     public class Gradient
     {
         // Unity's default gradient: opaque at both ends.
-        GradientAlphaKey[] keys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
+        GradientAlphaKey[] keys = { new GradientAlphaKey { alpha = 1f }, new GradientAlphaKey { alpha = 1f } };
 
         // Get hands out a copy and set stores a copy, so editing the array changes nothing until it is assigned back.
         public GradientAlphaKey[] alphaKeys

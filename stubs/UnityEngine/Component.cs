@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine.Component, Behaviour): a part of a GameObject; lookups go through its GameObject.
-using System;
-
 namespace UnityEngine
 {
     public class Component : Object
@@ -18,20 +16,9 @@ namespace UnityEngine
             get { return gameObjectField.transform; }
         }
 
-        public string tag
-        {
-            get { return gameObjectField.tag; }
-            set { gameObjectField.tag = value; }
-        }
-
         public T GetComponent<T>()
         {
             return gameObjectField.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return gameObjectField.GetComponent(type);
         }
 
         public T[] GetComponents<T>()

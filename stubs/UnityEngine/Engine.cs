@@ -83,7 +83,6 @@ namespace UnityEngine
             Physics.Clear();
             Input.mousePosition = Vector3.zero;
             Input.touchCount = 0;
-            Application.targetFrameRate = -1;
         }
 
         // One frame: time; Start of new behaviours; FixedUpdate; trigger messages; Update; coroutines waiting on

@@ -3,15 +3,7 @@ namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
+        UpperLeft
     }
 
     public class GUIStyleState
@@ -23,7 +15,7 @@ namespace UnityEngine
     {
         public TextAnchor alignment { get; set; }
         public int fontSize { get; set; }
-        public GUIStyleState normal { get; set; } = new GUIStyleState();
+        public GUIStyleState normal { get; } = new GUIStyleState();
     }
 
     public static class GUI

@@ -12,20 +12,8 @@ namespace UnityEngine
         internal bool prefab;
         internal bool dontDestroyOnLoad;
 
-        public GameObject() : this("New Game Object", false)
-        {
-        }
-
         public GameObject(string name) : this(name, false)
         {
-        }
-
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
         }
 
         internal GameObject(string name, bool rectTransform)
@@ -215,11 +203,6 @@ namespace UnityEngine
             List<T> found = new List<T>();
             Collect(this, typeof(T), includeInactive, false, found, true);
             return found.Count > 0 ? found[0] : default(T);
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)

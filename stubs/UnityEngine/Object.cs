@@ -78,11 +78,6 @@ namespace UnityEngine
             return RuntimeHelpers.GetHashCode(this);
         }
 
-        public override string ToString()
-        {
-            return destroyed ? "null" : name + " (" + GetType().FullName + ")";
-        }
-
         // Marks the object (a GameObject with its whole hierarchy, or one component) for destruction at the end of the frame.
         public static void Destroy(Object obj)
         {
@@ -166,11 +161,6 @@ namespace UnityEngine
         public static Object Instantiate(Object original)
         {
             return Cloner.Clone(original, null, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Clone(original, null, true, position, rotation);
         }
 
         public static T Instantiate<T>(T original) where T : Object

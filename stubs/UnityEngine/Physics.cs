@@ -5,10 +5,7 @@ namespace UnityEngine
 {
     public enum ForceMode
     {
-        Force = 0,
-        Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2
+        Impulse = 1
     }
 
     public class Collider : Component
@@ -57,29 +54,15 @@ namespace UnityEngine
     {
         public Vector3 velocity { get; set; } = Vector3.zero;
         public Vector3 angularVelocity { get; set; } = Vector3.zero;
-        public float mass { get; set; } = 1f;
+        public float mass { get; } = 1f;
 
         // Only the velocity changes: nothing is simulated.
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        public void AddForce(Vector3 force, ForceMode mode)
         {
-            switch (mode)
-            {
-                case ForceMode.Impulse:
-                    velocity = velocity + force / mass;
-                    break;
-                case ForceMode.VelocityChange:
-                    velocity = velocity + force;
-                    break;
-                case ForceMode.Acceleration:
-                    velocity = velocity + force * Time.deltaTime;
-                    break;
-                default:
-                    velocity = velocity + force * (Time.deltaTime / mass);
-                    break;
-            }
+            velocity = velocity + force / mass;
         }
 
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        public void AddRelativeForce(Vector3 force, ForceMode mode)
         {
             AddForce(transform.rotation * force, mode);
         }

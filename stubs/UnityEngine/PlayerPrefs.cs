@@ -17,24 +17,13 @@ namespace UnityEngine
             return Values().TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
+        public static string GetString(string key)
         {
             object v;
-            return Values().TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-        }
-
-        public static string GetString(string key, string defaultValue = "")
-        {
-            object v;
-            return Values().TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
+            return Values().TryGetValue(key, out v) && v is string ? (string)v : "";
         }
 
         public static void SetInt(string key, int value)
-        {
-            Values()[key] = value;
-        }
-
-        public static void SetFloat(string key, float value)
         {
             Values()[key] = value;
         }
@@ -54,20 +43,14 @@ namespace UnityEngine
             Values().Remove(key);
         }
 
-        public static void DeleteAll()
-        {
-            Values().Clear();
-        }
-
-        // One line per key: type letter (i, f, s), key and value, tab-separated, with \ escapes.
+        // One line per key: type letter (i, s), key and value, tab-separated, with \ escapes.
         public static void Save()
         {
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, object> pair in Values())
             {
-                string type = pair.Value is int ? "i" : pair.Value is float ? "f" : "s";
-                string value = pair.Value is float ? ((float)pair.Value).ToString("R", CultureInfo.InvariantCulture)
-                    : pair.Value is int ? ((int)pair.Value).ToString(CultureInfo.InvariantCulture) : (string)pair.Value;
+                string type = pair.Value is int ? "i" : "s";
+                string value = pair.Value is int ? ((int)pair.Value).ToString(CultureInfo.InvariantCulture) : (string)pair.Value;
                 sb.Append(type).Append('\t').Append(Escape(pair.Key)).Append('\t').Append(Escape(value)).Append('\n');
             }
             string dir = Path.GetDirectoryName(Engine.PlayerPrefsPath);
@@ -107,14 +90,9 @@ namespace UnityEngine
                 string key = Unescape(parts[1]);
                 string value = Unescape(parts[2]);
                 int i;
-                float f;
                 if (parts[0] == "i" && int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out i))
                 {
                     values[key] = i;
-                }
-                else if (parts[0] == "f" && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out f))
-                {
-                    values[key] = f;
                 }
                 else if (parts[0] == "s")
                 {

@@ -28,11 +28,6 @@ namespace UnityEngine
             return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         }
 
-        public static Quaternion Euler(Vector3 euler)
-        {
-            return Euler(euler.x, euler.y, euler.z);
-        }
-
         // Each angle in 0..360.
         public Vector3 eulerAngles
         {
@@ -55,10 +50,6 @@ namespace UnityEngine
                     ez = 0.0;
                 }
                 return new Vector3(WrapDegrees(ex), WrapDegrees(ey), WrapDegrees(ez));
-            }
-            set
-            {
-                this = Euler(value.x, value.y, value.z);
             }
         }
 

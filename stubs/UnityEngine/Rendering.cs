@@ -27,23 +27,11 @@ namespace UnityEngine
             }
         }
 
-        public Material sharedMaterial
-        {
-            get { return material; }
-            set { material = value; }
-        }
-
         // A copy of the slots; assigning stores a copy.
         public Material[] materials
         {
             get { return (Material[])slots.Clone(); }
             set { slots = value == null ? new Material[0] : (Material[])value.Clone(); }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get { return materials; }
-            set { materials = value; }
         }
     }
 
@@ -77,35 +65,19 @@ namespace UnityEngine
         }
     }
 
+    // The positions are not kept: nothing reads them back.
     public class LineRenderer : Renderer
     {
-        Vector3[] positions = new Vector3[0];
-
         public bool useWorldSpace { get; set; } = true;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
 
-        public int positionCount
-        {
-            get { return positions.Length; }
-            set
-            {
-                Vector3[] resized = new Vector3[Math.Max(0, value)];
-                Array.Copy(positions, resized, Math.Min(positions.Length, resized.Length));
-                positions = resized;
-            }
-        }
+        public int positionCount { get; set; }
 
         public void SetPosition(int index, Vector3 position)
         {
-            positions[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return positions[index];
         }
     }
 
@@ -162,7 +134,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
+        public float fieldOfView { get; } = 60f;
 
         // Perspective projection onto the Screen.width x Screen.height screen (origin bottom left);
         // z is the depth along the camera's forward, negative behind the camera.

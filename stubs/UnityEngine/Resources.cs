@@ -17,11 +17,6 @@ namespace UnityEngine
         {
             get { return content; }
         }
-
-        public override string ToString()
-        {
-            return content;
-        }
     }
 
     public static class Resources

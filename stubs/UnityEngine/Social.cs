@@ -52,9 +52,7 @@ namespace UnityEngine
 {
     public static class Social
     {
-        public static ISocialPlatform Active { get; set; } = new Local();
-
-        public static ILocalUser localUser { get { return Active.localUser; } }
+        public static ISocialPlatform Active { get; } = new Local();
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public enum Space
     {
-        World,
         Self
     }
 
@@ -52,10 +51,8 @@ namespace UnityEngine
             get { return ReferenceEquals(parentField, null) ? localScale : Vector3.Scale(parentField.lossyScale, localScale); }
         }
 
-        // Degrees in 0..360.
         public Vector3 eulerAngles
         {
-            get { return rotation.eulerAngles; }
             set { rotation = Quaternion.Euler(value.x, value.y, value.z); }
         }
 
@@ -67,11 +64,6 @@ namespace UnityEngine
         public Vector3 forward
         {
             get { return rotation * Vector3.forward; }
-        }
-
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
         }
 
         public Vector3 up
@@ -191,10 +183,9 @@ namespace UnityEngine
             siblings.Insert(index, this);
         }
 
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
+        public void Translate(float x, float y, float z, Space relativeTo)
         {
-            Vector3 move = new Vector3(x, y, z);
-            position = position + (relativeTo == Space.Self ? rotation * move : move);
+            position = position + rotation * new Vector3(x, y, z);
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle)

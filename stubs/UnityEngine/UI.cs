@@ -46,7 +46,7 @@ namespace UnityEngine.UI
         }
 
         // The host clicks with onClick.Invoke().
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 
     public class Slider : Selectable
@@ -56,22 +56,15 @@ namespace UnityEngine.UI
         }
 
         float current;
-        float min;
         float max = 1f;
 
-        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public SliderEvent onValueChanged { get; } = new SliderEvent();
 
-        // Kept within minValue..maxValue; a change is reported to onValueChanged, as in Unity.
+        // Kept within 0..maxValue; a change is reported to onValueChanged, as in Unity.
         public float value
         {
             get { return current; }
             set { Set(value); }
-        }
-
-        public float minValue
-        {
-            get { return min; }
-            set { min = value; Set(current); }
         }
 
         public float maxValue
@@ -82,7 +75,7 @@ namespace UnityEngine.UI
 
         void Set(float input)
         {
-            float clamped = Mathf.Clamp(input, min, max);
+            float clamped = Mathf.Clamp(input, 0f, max);
             if (clamped == current) return;
             current = clamped;
             onValueChanged.Invoke(current);
@@ -114,10 +107,6 @@ namespace UnityEngine.UI
         {
             public string text { get; set; }
 
-            public OptionData()
-            {
-            }
-
             public OptionData(string text)
             {
                 this.text = text;
@@ -130,12 +119,12 @@ namespace UnityEngine.UI
 
         int selected;
 
-        public List<OptionData> options { get; set; } = new List<OptionData>();
+        public List<OptionData> options { get; } = new List<OptionData>();
 
         // Set by the host to the label that shows the chosen option.
         public Text captionText { get; set; }
 
-        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+        public DropdownEvent onValueChanged { get; } = new DropdownEvent();
 
         // Like Unity: ignored when unchanged or when there are no options; else clamped to an option,
         // shown in the caption and reported to onValueChanged.
