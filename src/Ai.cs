@@ -9,38 +9,23 @@ using UnityEngine.AI;
 /// </summary>
 public class Ai : MonoBehaviour
 {
-    /// <summary>
-    /// The normal speed; the NavMeshAgent's speed when there is one.
-    /// </summary>
-    public float maxSpeed = 3.5f;
-
-    private bool isHacked;
-    private int hackerPlayerId;
-    private int hackerTeamId;
     private Coroutine hackCor;
 
     private NetworkAgent networkAgent;
     private WeaponManager weaponManager;
 
-    public float MaxSpeed
-    {
-        get { return maxSpeed; }
-    }
+    /// <summary>
+    /// The NavMeshAgent's speed at start, which a freeze scales down from; 0 without an agent.
+    /// </summary>
+    public float MaxSpeed { get; private set; }
 
     public bool IsHacked
     {
-        get { return isHacked; }
+        get { return hackCor != null; }
     }
 
-    public int HackerPlayerId
-    {
-        get { return hackerPlayerId; }
-    }
-
-    public int HackerTeamId
-    {
-        get { return hackerTeamId; }
-    }
+    public int HackerPlayerId { get; private set; }
+    public int HackerTeamId { get; private set; }
 
     /// <summary>
     /// The position of the nearest visible character of another team (bonus objects aside), or
@@ -80,7 +65,7 @@ public class Ai : MonoBehaviour
         NavMeshAgent navMeshAgent = GetComponent<NavMeshAgent>();
         if (navMeshAgent != null)
         {
-            maxSpeed = navMeshAgent.speed;
+            MaxSpeed = navMeshAgent.speed;
         }
     }
 
@@ -88,7 +73,7 @@ public class Ai : MonoBehaviour
     {
         // A pooled character comes back unhacked.
         StopAllCoroutines();
-        isHacked = false;
+        hackCor = null;
     }
 
     public void WeaponChange(int weaponId)
@@ -105,19 +90,18 @@ public class Ai : MonoBehaviour
     /// </summary>
     public void Hack(int playerId, float duration)
     {
-        hackerPlayerId = playerId;
+        HackerPlayerId = playerId;
         // The hacker's team is the team of any character it owns (itself or its drones).
-        hackerTeamId = playerId;
+        HackerTeamId = playerId;
         List<SearchableCharacter> characters = CharacterStats.searhableCharacters;
         for (int i = 0; i < characters.Count; i++)
         {
             if (characters[i] != null && characters[i].scPlayerId == playerId)
             {
-                hackerTeamId = characters[i].scTeamId;
+                HackerTeamId = characters[i].scTeamId;
                 break;
             }
         }
-        isHacked = true;
         if (hackCor != null)
         {
             StopCoroutine(hackCor);
@@ -128,7 +112,6 @@ public class Ai : MonoBehaviour
     IEnumerator HackCor(float duration)
     {
         yield return new WaitForSeconds(duration);
-        isHacked = false;
         hackCor = null;
     }
 }

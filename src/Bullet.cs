@@ -107,10 +107,10 @@ public class Bullet : MonoBehaviour
 
             if (hasSpecialEffect)
             {
-                specialBulletEffectApplyer = characterStats.GetComponent<SpecialBulletEffectApplyer>();
-                if (specialBulletEffectApplyer != null)
+                SpecialBulletEffectApplyer applyer = characterStats.GetComponent<SpecialBulletEffectApplyer>();
+                if (applyer != null)
                 {
-                    specialBulletEffectApplyer.ApplyEffect(specialEffect, specialEffectPower, specialEffectTime, playerId);
+                    applyer.ApplyEffect(specialEffect, specialEffectPower, specialEffectTime, playerId);
                 }
             }
         }

@@ -24,8 +24,7 @@ public class ChatMessage : MonoBehaviour
 
     public float lifeTime = 3f;
 
-    float showEndTime;
-    float effectTime = 0.5f;
+    const float effectTime = 0.5f;
     Sprite messageSprite;
     CanvasGroup canvasGroup;
 
@@ -76,7 +75,7 @@ public class ChatMessage : MonoBehaviour
     IEnumerator ChatMessageLifeTime()
     {
         // Real time, as in KillMessage: lifeTime minus the 0.5 s fade solid, then the fade.
-        showEndTime = Time.realtimeSinceStartup + lifeTime - effectTime;
+        float showEndTime = Time.realtimeSinceStartup + lifeTime - effectTime;
 
         while (Time.realtimeSinceStartup <= showEndTime)
         {

@@ -23,8 +23,6 @@ public class Director : MonoBehaviour
     public delegate void DisplayNewWawe(int waveNum, int maxWaveNum, bool bossWave);
     public static event DisplayNewWawe OnDisplayNewWawe;
 
-    private const string fragLimitKey = "FragLimit";
-
     private int teamRedScore;
     private int teamBlueScore;
 
@@ -93,13 +91,13 @@ public class Director : MonoBehaviour
     public int GetMaxScore()
     {
         int fragLimit;
-        if (!PhotonNetwork.offlineMode && PhotonNetwork.room != null && PhotonNetwork.room.CustomProperties.ContainsKey(fragLimitKey))
+        if (!PhotonNetwork.offlineMode && PhotonNetwork.room != null && PhotonNetwork.room.CustomProperties.ContainsKey(NetworkLauncher.FragLimitKey))
         {
-            fragLimit = System.Convert.ToInt32(PhotonNetwork.room.CustomProperties[fragLimitKey]);
+            fragLimit = System.Convert.ToInt32(PhotonNetwork.room.CustomProperties[NetworkLauncher.FragLimitKey]);
         }
         else
         {
-            fragLimit = PlayerPrefs.GetInt(fragLimitKey);
+            fragLimit = PlayerPrefs.GetInt(NetworkLauncher.FragLimitKey);
         }
 
         return Mathf.Clamp(fragLimit, 1, 50);

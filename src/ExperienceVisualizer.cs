@@ -8,7 +8,7 @@ using UnityEngine.UI;
 public class ExperienceVisualizer : MonoBehaviour
 {
     public static int maxExperience = 100000;
-    public static int levelsCount = 10;
+    const int levelsCount = 10;
 
     /// <summary>
     /// One sprite per level, indexed by the zero-based level.

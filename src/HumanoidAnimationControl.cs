@@ -6,7 +6,7 @@ using UnityEngine;
 public class HumanoidAnimationControl : MonoBehaviour
 {
     private Animator animator;
-    private int weaponPoseId = Animator.StringToHash("WeaponPose");
+    static readonly int weaponPoseId = Animator.StringToHash("WeaponPose");
 
     void Awake()
     {

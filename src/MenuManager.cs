@@ -23,12 +23,7 @@ public class MenuManager : MonoBehaviour
     public GameObject disconnectedPanel;
     public Text disconnectedText;
 
-    private static string disconnectedMsgPrefKey = "DisconnectedMsg";
-
-    void Awake()
-    {
-        LocalisationManager.Initialise();
-    }
+    const string disconnectedMsgPrefKey = "DisconnectedMsg";
 
     void Start()
     {

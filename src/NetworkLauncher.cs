@@ -10,7 +10,7 @@ public class NetworkLauncher : Photon.PunBehaviour
 {
     /// <summary>
     /// Keys of the room properties, all listed in the lobby. Map and mode are numeric strings that
-    /// RoomPropsDecoder reads; the frag limit is an int.
+    /// RoomPropsDecoder reads; the frag limit is an int, under the key FragCountHandler saves it by.
     /// </summary>
     public const string RoomNameKey = "RoomName";
     public const string PasswordKey = "Password";
@@ -49,7 +49,7 @@ public class NetworkLauncher : Photon.PunBehaviour
         roomProperties[MapKey] = mapId;
         roomProperties[ModeKey] = modeId;
         roomProperties[VersionKey] = gameVersion;
-        roomProperties[FragLimitKey] = PlayerPrefs.GetInt("FragLimit");
+        roomProperties[FragLimitKey] = PlayerPrefs.GetInt(FragLimitKey);
 
         RoomOptions roomOptions = new RoomOptions();
         roomOptions.MaxPlayers = (byte)Mathf.Clamp(players, 1, DNSChecker.CheckDNS(int.Parse(modeId)));

@@ -6,34 +6,28 @@ using UnityEngine;
 /// </summary>
 public class NetworkTransformAgent : MonoBehaviour, IPunObservable
 {
-    private Vector3 speed;
-    private float turnSpeed;
-
     /// <summary>
     /// The length of the last movement speed, in units per second.
     /// </summary>
-    public float LinearMovingSpeed
-    {
-        get { return speed.magnitude; }
-    }
+    public float LinearMovingSpeed { get; private set; }
 
-    public void SetSynchronizedValues(Vector3 _speed, float _turnSpeed)
+    /// <summary>
+    /// No copy reads the turn speed, so only the speed's length is kept and sent.
+    /// </summary>
+    public void SetSynchronizedValues(Vector3 speed, float turnSpeed)
     {
-        speed = _speed;
-        turnSpeed = _turnSpeed;
+        LinearMovingSpeed = speed.magnitude;
     }
 
     public void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)
     {
         if (stream.isWriting)
         {
-            stream.SendNext(speed);
-            stream.SendNext(turnSpeed);
+            stream.SendNext(LinearMovingSpeed);
         }
         else
         {
-            speed = (Vector3)stream.ReceiveNext();
-            turnSpeed = (float)stream.ReceiveNext();
+            LinearMovingSpeed = (float)stream.ReceiveNext();
         }
     }
 }

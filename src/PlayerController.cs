@@ -8,25 +8,14 @@ public class PlayerController : MonoBehaviour
 {
     public float maxSpeed = 5f;
 
-    private float playerSpeed;
-    private bool playerSpeedSet;
-    private bool subscribed;
     private NetworkAgent networkAgent;
     private CharacterStats characterStats;
     private WeaponManager weaponManager;
 
     /// <summary>
-    /// The current speed, MaxSpeed until something sets it; a freeze lowers it for a while.
+    /// The current speed, MaxSpeed at start; a freeze lowers it for a while.
     /// </summary>
-    public float PlayerSpeed
-    {
-        get { return playerSpeedSet ? playerSpeed : maxSpeed; }
-        set
-        {
-            playerSpeed = value;
-            playerSpeedSet = true;
-        }
-    }
+    public float PlayerSpeed { get; set; }
 
     public float MaxSpeed
     {
@@ -35,6 +24,7 @@ public class PlayerController : MonoBehaviour
 
     void Awake()
     {
+        PlayerSpeed = maxSpeed;
         networkAgent = GetComponent<NetworkAgent>();
         characterStats = GetComponent<CharacterStats>();
         weaponManager = GetComponent<WeaponManager>();
@@ -47,18 +37,13 @@ public class PlayerController : MonoBehaviour
         {
             GameManager.OnRepair += Repair;
             GameManager.OnRecieveBonus += RecieveAmmoPack;
-            subscribed = true;
         }
     }
 
     void OnDisable()
     {
-        if (subscribed)
-        {
-            GameManager.OnRepair -= Repair;
-            GameManager.OnRecieveBonus -= RecieveAmmoPack;
-            subscribed = false;
-        }
+        GameManager.OnRepair -= Repair;
+        GameManager.OnRecieveBonus -= RecieveAmmoPack;
     }
 
     void Repair()

@@ -151,7 +151,7 @@ public class PlayerSpawner : PunBehaviour
         NetworkScoreCounter myCounter = NetworkScoreCounter.GetCounter(PlayerId);
         if (myCounter != null)
         {
-            myCounter.level = (int)ExperienceVisualizer.GetLevelFloat();
+            myCounter.level = ExperienceVisualizer.GetLevel(CrystalsManager.GetExperienceCount());
         }
     }
 

@@ -12,8 +12,6 @@ public class SearchableCharacter : MonoBehaviour
     public int scTeamId;
     public int scPlayerId;
     public bool scIsPlayer;
-    public bool scIsBoss;
-    public bool scIsBase;
     public CharacterStats csCharacterStats;
 
     /// <summary>
@@ -21,6 +19,9 @@ public class SearchableCharacter : MonoBehaviour
     /// </summary>
     public bool IsInvisible { get; set; }
 
+    /// <summary>
+    /// isBoss and isBase are not kept: nothing reads them.
+    /// </summary>
     public void SetSearchableCharacter(Transform t, int power, int teamId, int playerId, bool isPlayer, bool isBoss, bool isBase, CharacterStats cs)
     {
         scTransform = t;
@@ -28,8 +29,6 @@ public class SearchableCharacter : MonoBehaviour
         scTeamId = teamId;
         scPlayerId = playerId;
         scIsPlayer = isPlayer;
-        scIsBoss = isBoss;
-        scIsBase = isBase;
         csCharacterStats = cs;
     }
 

@@ -17,7 +17,7 @@ public class UIManager : MonoBehaviour
     UIScreen currentScreen;
     UIScreen previousScreen;
 
-    float escapeCooldownTime = 0.5f;
+    const float escapeCooldownTime = 0.5f;
 
     /// <summary>
     /// Shows the screen of this type and hides the current one. Previous goes back to the screen

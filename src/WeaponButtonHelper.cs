@@ -18,7 +18,7 @@ public class WeaponButtonHelper : MonoBehaviour
     public Color inactiveColor = new Color(1f, 1f, 1f, 0.5f);
     public Color errorColor = new Color(1f, 0f, 0f, 1f);
 
-    float errorFlashTime = 0.5f;
+    const float errorFlashTime = 0.5f;
     Color lookColor = Color.white;
 
     public void SetText(int shots)

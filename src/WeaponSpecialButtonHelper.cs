@@ -18,7 +18,7 @@ public class WeaponSpecialButtonHelper : MonoBehaviour
     float cooldownStartTime;
     float cooldownTime;
     bool cooldown;
-    float errorFlashTime = 0.5f;
+    const float errorFlashTime = 0.5f;
     bool defaultColorRead;
     Color defaultColor;
 
