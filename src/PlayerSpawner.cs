@@ -50,7 +50,6 @@ public class PlayerSpawner : PunBehaviour
     public static event PlayerTeamChange OnPlayerTeamChange;
 
     private GameObject localPlayer;
-    private bool maxPingExceeded;
 
     public static GameMode MyGameMode { get { return myGameMode; } }
 
@@ -230,18 +229,12 @@ public class PlayerSpawner : PunBehaviour
         }
     }
 
-    public override void OnConnectionFail(DisconnectCause cause)
-    {
-        // A timeout is reported to the menu as an exceeded ping.
-        maxPingExceeded = cause == DisconnectCause.DisconnectByServerTimeout || cause == DisconnectCause.DisconnectByClientTimeout;
-    }
-
     public override void OnDisconnectedFromPhoton()
     {
         GameManager gameManager = ObjectFinder.GetGameManager();
         if (gameManager != null)
         {
-            gameManager.ExitOnDisconnect(LocalGame, maxPingExceeded);
+            gameManager.ExitOnDisconnect(LocalGame, false);
         }
     }
 

@@ -144,15 +144,17 @@ public class J2_MatchEndTests
     {
         Begin();
         RegisterMenu();
-        foreach ((DisconnectCause cause, int message, string text) in new[] {
-            (DisconnectCause.DisconnectByClientTimeout, 2, "Disconnected: the ping was too high."),
-            (DisconnectCause.Exception, 1, "Connection to the server was lost.") })
+        foreach ((bool maxPingExceeded, int message, string text) in new[] {
+            (true, 2, "Disconnected: the ping was too high."),
+            (false, 1, "Connection to the server was lost.") })
         {
             Online(GameMode.Deathmatch);
             GameManager gameManager = Load();
 
-            Object.FindObjectOfType<PlayerSpawner>().OnConnectionFail(cause);
-            PhotonNetwork.Disconnect();
+            if (maxPingExceeded)
+                gameManager.ExitOnDisconnect(false, true);
+            else
+                PhotonNetwork.Disconnect();
 
             Assert.True(gameManager.GameIsOver);
             Assert.Equal(message, PlayerPrefs.GetInt("DisconnectedMsg"));

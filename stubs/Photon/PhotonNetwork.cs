@@ -4,13 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public enum DisconnectCause
-{
-    Exception,
-    DisconnectByServerTimeout,
-    DisconnectByClientTimeout
-}
-
 public static class PhotonNetwork
 {
     // Photon's error codes, passed to the failure callbacks as { (short)code, message }.

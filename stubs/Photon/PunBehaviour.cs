@@ -20,7 +20,6 @@ namespace Photon
         /// <summary>codeAndMsg: { (short)error code, (string)message }.</summary>
         public virtual void OnPhotonJoinRoomFailed(object[] codeAndMsg) { }
         public virtual void OnDisconnectedFromPhoton() { }
-        public virtual void OnConnectionFail(DisconnectCause cause) { }
         public virtual void OnPhotonPlayerConnected(PhotonPlayer newPlayer) { }
         public virtual void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer) { }
     }
