@@ -2,13 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityStandardAssets.CrossPlatformInput;
 using Object = UnityEngine.Object;
 
 /// <summary>
 /// The start: plays the host's part for one training match. It loads the level, runs frames, does
-/// what the player's buttons and stick would do, and prints the course of the match.
+/// what the player's fingers on the touch pad would do, and prints the course of the match.
 /// </summary>
 public static class Program
 {
@@ -24,7 +26,9 @@ public static class Program
             Print("scene " + SceneManager.GetActiveScene().name + " loaded");
 
             GameManager gameManager = Object.FindObjectOfType<GameManager>();
-            ButtonsListener buttons = Object.FindObjectOfType<ButtonsListener>();
+            MyTouchPad pad = gameManager.GetComponentInChildren<MyTouchPad>(true);
+            Vector2 firePoint = pad.fireButtonArea.position;
+            float pressYaw = 0f;
             Text[] texts = gameManager.GetComponentsInChildren<Text>(true);
             Text scoreText = Array.Find(texts, t => t.name == "MainScoreText");
             Text timerText = Array.Find(texts, t => t.name == "TimerText");
@@ -59,7 +63,7 @@ public static class Program
                     return 1;
                 }
 
-                // One second of frames; the stick turns the player to the nearest target.
+                // One second of frames; the touch pad turns the player's guns to the nearest target.
                 for (int frame = 0; frame < 60; frame++)
                 {
                     NetworkAgent aim = null;
@@ -76,9 +80,11 @@ public static class Program
                     }
                     if (aim != null)
                     {
+                        // The drag from the press point turns the guns: half the screen's width is 360 degrees.
                         Vector3 direction = aim.transform.position - player.transform.position;
                         direction.y = 0f;
-                        player.transform.rotation = Quaternion.LookRotation(direction);
+                        float yaw = Quaternion.LookRotation(direction).eulerAngles.y;
+                        pad.OnDrag(Pointer(firePoint + new Vector2((yaw - pressYaw) * Screen.width / 2f / 360f, 0f)));
                     }
                     Engine.Frame();
                 }
@@ -91,8 +97,9 @@ public static class Program
                     player = Object.FindObjectOfType<PlayerController>().GetComponent<CharacterStats>();
                     Print("GameManager.RespawnPlayer(): player at " + player.transform.position + ", health " + player.currentHealth + "/" + player.maxHealth);
                     showScreen();
-                    buttons.PlayerWeaponFireAuto(true);
-                    Print("fire button held: ButtonsListener.PlayerWeaponFireAuto(true)");
+                    pressYaw = CrossPlatformInputManager.GetAxis(pad.horizontalAxisName);
+                    pad.OnPointerDown(Pointer(firePoint));
+                    Print("touch pad pressed in its fire area and held: fire on, dragging it aims at the nearest target");
                 }
 
                 HashSet<NetworkAgent> now = new HashSet<NetworkAgent>();
@@ -143,15 +150,22 @@ public static class Program
             int crystals = gameManager.GetReward();
             Print("GameManager.GetReward(): " + crystals + " crystal(s) paid for the score, crystals now " + crystalsText.text +
                 ", experience " + CrystalsManager.GetExperienceCount());
-            buttons.PlayerWeaponFireAuto(false);
+            pad.OnPointerUp(Pointer(firePoint));
             Engine.Run(1f);
-            Print("fire button released; the match is over");
+            Print("touch pad released: fire off; the match is over");
             return 0;
         }
         finally
         {
             File.Delete(prefsPath);
         }
+    }
+
+    // A finger at this screen point, as the event system hands it to the controls.
+    static PointerEventData Pointer(Vector2 position)
+    {
+        Input.mousePosition = position;
+        return new PointerEventData { position = position };
     }
 
     static void Print(string line)

@@ -133,6 +133,7 @@ public static class TrainingLevel
         mainCamera.transform.position = new Vector3(0f, 24f, -8f);
         mainCamera.transform.rotation = Quaternion.Euler(65f, 0f, 0f);
         mainCamera.AddComponent<Camera>();
+        mainCamera.AddComponent<CameraFollow>();
 
         Root("EventSystem");
         Root("PlayerSpawnPosPVE");
@@ -156,9 +157,9 @@ public static class TrainingLevel
         Root("TextCanvasPanel").tag = "HealthSlider";
 
         GameObject ui = Root("GameManager");
-        ui.AddComponent<Canvas>();
+        Canvas canvas = ui.AddComponent<Canvas>();
         GameManager gameManager = ui.AddComponent<GameManager>();
-        ui.AddComponent<ButtonsListener>();
+        ButtonsListener buttonsListener = ui.AddComponent<ButtonsListener>();
         GameObject flash = Child(ui.transform, "ScreenFlash");
         flash.AddComponent<Image>();
         flash.AddComponent<ScreenFlash>();
@@ -189,6 +190,7 @@ public static class TrainingLevel
         playerSlider.AddComponent<Slider>();
         Child(playerSlider.transform, "HealthSliderFill").AddComponent<Image>();
         playerHealth.AddComponent<HealthSliderScreen>().changeColors = true;
+        TouchControls(main, canvas, buttonsListener);
 
         Transform gameOver = AddScreen<UIScreenSimple>(ui, "GameOverScreen", UIScreen.UIScreenType.GameOverUI);
         Label(gameOver, "GameOverText");
@@ -212,6 +214,37 @@ public static class TrainingLevel
         {
             root.SetActive(true);
         }
+    }
+
+    /// <summary>
+    /// The joystick (bottom left: border 200 px, knob 80 px, steering the camera too) and the touch
+    /// pad over the screen's right half, whose fire area sits in its bottom right corner.
+    /// </summary>
+    static void TouchControls(Transform main, Canvas canvas, ButtonsListener buttonsListener)
+    {
+        GameObject stick = Child(main, "Joystick");
+        stick.AddComponent<RectTransform>();
+        JoystickAdvanced joystick = stick.AddComponent<JoystickAdvanced>();
+        joystick.canvas = canvas;
+        joystick.moveCamera = true;
+        joystick.staticJoystickPositionTr = UIRect(stick.transform, "StaticJoystickPosition", new Vector2(250f, 250f), Vector2.zero);
+        joystick.joystickBorderTransform = UIRect(stick.transform, "JoystickBorder", new Vector2(250f, 250f), new Vector2(200f, 200f));
+        joystick.joystickImageTransform = UIRect(stick.transform, "JoystickKnob", new Vector2(250f, 250f), new Vector2(80f, 80f));
+        joystick.joystickImageTransform.gameObject.AddComponent<Image>();
+
+        RectTransform pad = UIRect(main, "TouchPad", new Vector2(1440f, 540f), new Vector2(960f, 1080f));
+        pad.gameObject.AddComponent<Image>();
+        MyTouchPad touchPad = pad.gameObject.AddComponent<MyTouchPad>();
+        touchPad.fireButtonArea = UIRect(pad, "FireArea", new Vector2(1700f, 250f), new Vector2(400f, 400f));
+        touchPad.buttonListener = buttonsListener;
+    }
+
+    static RectTransform UIRect(Transform parent, string name, Vector2 position, Vector2 size)
+    {
+        RectTransform rect = Child(parent, name).AddComponent<RectTransform>();
+        rect.position = position;
+        rect.sizeDelta = size;
+        return rect;
     }
 
     static void Resource(GameObject prefab)

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 using static J13J19Scene;
+using Object = UnityEngine.Object;
 
 public class J17_TouchControlsTests
 {
@@ -39,6 +40,91 @@ public class J17_TouchControlsTests
     {
         Assert.Equal(horizontal, CrossPlatformInputManager.GetAxis(prefix + "Horizontal"), 3);
         Assert.Equal(vertical, CrossPlatformInputManager.GetAxis(prefix + "Vertical"), 3);
+    }
+
+    // The training level after the respawn button: its main screen holds the joystick and the touch pad.
+    static PlayerController TrainingPlayer()
+    {
+        Begin();
+        TrainingLevel.Register();
+        TrainingLevel.Load();
+        Engine.Run(0.1f);
+        Object.FindObjectOfType<GameManager>().RespawnPlayer();
+        Engine.Run(0.1f);
+        return Object.FindObjectOfType<PlayerController>();
+    }
+
+    [Fact]
+    public void J17_JoystickMovesThePlayerThePadTurnsItsGunsAndTheCameraFollows()
+    {
+        PlayerController player = TrainingPlayer();
+        Transform camera = Object.FindObjectOfType<CameraFollow>().transform;
+        Vector3 offset = camera.position - player.transform.position;
+        JoystickAdvanced stick = Object.FindObjectOfType<JoystickAdvanced>();
+
+        // Static centre (250, 250), 60 px of travel: 30 px up is half the stick, half of 5 units a second.
+        stick.OnPointerDown(Pointer(250f, 250f));
+        stick.OnDrag(Pointer(250f, 280f));
+        Vector3 start = player.transform.position;
+        Engine.Run(1f);
+        Vector3 moved = start + new Vector3(0f, 0f, 2.5f);
+        Near(moved, player.transform.position);
+        Near(moved + offset + new Vector3(0f, 0f, 1.5f), camera.position);
+        stick.OnPointerUp(Pointer(250f, 280f));
+        Engine.Run(0.5f);
+        Near(moved, player.transform.position);
+        Near(moved + offset, camera.position);
+
+        // Half the screen's width is 360 degrees: 80 px turn the guns 30 degrees.
+        MyTouchPad pad = Object.FindObjectOfType<MyTouchPad>();
+        pad.OnPointerDown(Pointer(1000f, 600f));
+        pad.OnDrag(Pointer(1080f, 600f));
+        Engine.Frame();
+        Assert.Equal(30f, player.GetComponent<ComponentFinder>().WeaponPlatform().localEulerAngles.y, 2);
+        NoErrors();
+    }
+
+    [Fact]
+    public void J17_AFrozenPlayerMovesSlowerByTheFreezePower()
+    {
+        PlayerController player = TrainingPlayer();
+        GameObject ice = Engine.CreatePrefab("IceCube");
+        ice.AddComponent<HitEffect>();
+        SpecialBulletEffectApplyer applyer = player.gameObject.AddComponent<SpecialBulletEffectApplyer>();
+        applyer.iceCubePrefab = ice;
+        Engine.Frame();
+        applyer.ApplyEffect(Bullet.BulletSpecialEffect.Frost, 0.6f, 5f, 7);
+
+        Object.FindObjectOfType<JoystickAdvanced>().OnPointerDown(Pointer(280f, 250f));
+        Vector3 start = player.transform.position;
+        Engine.Run(1f);
+        Near(start + new Vector3(1f, 0f, 0f), player.transform.position);
+    }
+
+    [Fact]
+    public void J17_OnlyTheLocalPlayerFollowsAndOnlyTheControlsTheSceneHolds()
+    {
+        Begin();
+        Transform local = Character("Local", 0, true, null, Vector3.zero).transform;
+        Transform platform = Off("WeaponPlatform", local).transform;
+        platform.gameObject.SetActive(true);
+        platform.localRotation = Quaternion.Euler(0f, 40f, 0f);
+        local.GetComponent<ComponentFinder>().weaponPlatform = platform;
+        Engine.Run(0.5f);
+        Near(Vector3.zero, local.position);
+        Assert.Equal(40f, platform.localEulerAngles.y, 2);
+
+        Transform remote = Character("Remote", 2, true, null, new Vector3(5f, 0f, 0f)).transform;
+        foreach (string name in new[] { "h", "v", "Horizontal" })
+        {
+            CrossPlatformInputManager.VirtualAxis axis = new CrossPlatformInputManager.VirtualAxis(name);
+            CrossPlatformInputManager.RegisterVirtualAxis(axis);
+            axis.Update(name == "v" ? 0f : 1f);
+        }
+        Engine.Run(1f);
+        Near(new Vector3(5f, 0f, 0f), remote.position);
+        Near(new Vector3(5f, 0f, 0f), local.position);
+        Assert.Equal(1f, platform.localEulerAngles.y, 2);
     }
 
     [Fact]

@@ -28,6 +28,12 @@ namespace UnityStandardAssets.CrossPlatformInput
             virtualAxes.Remove(name);
         }
 
+        // A new game (Engine.Reset) starts with no axes.
+        internal static void Clear()
+        {
+            virtualAxes.Clear();
+        }
+
         /// <summary>The registered axis's value; 0 when no axis has that name.</summary>
         public static float GetAxis(string name)
         {

@@ -42,7 +42,7 @@ namespace UnityEngine
         public static string PlayerPrefsPath { get; set; } = Path.Combine(Path.GetTempPath(), "UnityStandIn.PlayerPrefs.txt");
 
         // Quits the running game (OnApplicationQuit, then OnDisable and OnDestroy) and clears every object, time,
-        // registered resources and scenes, keys, the in-memory PlayerPrefs and the active scene name.
+        // registered resources and scenes, keys, virtual axes, the in-memory PlayerPrefs and the active scene name.
         public static void Reset()
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
@@ -75,6 +75,7 @@ namespace UnityEngine
             resources.Clear();
             scenes.Clear();
             keys.Clear();
+            UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.Clear();
             activeScene = "";
             frameCount = 0;
             time = 0;
