@@ -69,6 +69,7 @@ public class J11_AbilitiesAndFieldsTests
                 buttons[i] = Part(hud.transform, "SpecialButton" + (i + 1)).AddComponent<WeaponSpecialButtonHelper>();
                 buttons[i].ammoText = buttons[i].gameObject.AddComponent<Text>();
                 buttons[i].buttonImage = buttons[i].gameObject.AddComponent<Image>();
+                buttons[i].cooldownImage = Part(buttons[i].transform, "Cooldown").AddComponent<Image>();
             }
         }));
         TrainingLevel.Load();
@@ -87,13 +88,14 @@ public class J11_AbilitiesAndFieldsTests
         player.TakeDamage(300f, Vector3.zero, Bullet.BulletType.Ballistic, 2);
         enemy.TakeDamage(60f, Vector3.zero, Bullet.BulletType.Ballistic, 1);
 
-        abilities.UseAbility(1);
+        Press(l => l.PlayerUseAbility(1));
+        Assert.Equal(1f, buttons[0].cooldownImage.fillAmount);
         Engine.Run(1.5f);
         Assert.Equal(3, SearchableCharacter.CountSearchableCharacters(PlayerSpawner.PlayerId, false));
         Assert.Equal(2, Count("Drone"));
         Assert.Equal("1", buttons[0].ammoText.text);
 
-        abilities.UseAbility(2);
+        Press(l => l.PlayerUseAbility(2));
         Engine.Run(1.5f);
         Assert.Equal(250f, player.currentHealth);
         Assert.Equal(40f, enemy.currentHealth);
@@ -104,7 +106,7 @@ public class J11_AbilitiesAndFieldsTests
         abilities.UseAbility(1);
         abilities.UseAbility(2);
         Assert.DoesNotContain("AbilityRPC", Log.ToString());
-        abilities.UseAbility(3);
+        Press(l => l.PlayerUseAbility(3));
         Assert.Contains("RPC AbilityRPC was not sent", Log.ToString());
     }
 

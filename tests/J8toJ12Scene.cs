@@ -152,6 +152,15 @@ static class J8J12
         return bullet;
     }
 
+    /// <summary>Clicks an on-screen button wired, as the scene wires one, to this call on the scene's ButtonsListener.</summary>
+    public static void Press(Action<ButtonsListener> call)
+    {
+        ButtonsListener listener = Object.FindObjectOfType<ButtonsListener>();
+        Button button = new GameObject("Button").AddComponent<Button>();
+        button.onClick.AddListener(() => call(listener));
+        button.onClick.Invoke();
+    }
+
     /// <summary>Active copies of the prefab of that name.</summary>
     public static int Count(string prefabName)
     {

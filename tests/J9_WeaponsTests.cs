@@ -35,11 +35,15 @@ public class J9_WeaponsTests
         }));
         TrainingLevel.Load();
         Engine.Run(1f);
+        Assert.Null(Object.FindObjectOfType<PlayerController>());
+        Press(l => l.PlayerWeaponChange(1));
+        Press(l => l.PlayerWeaponSwap());
+        Press(l => l.PlayerUseAbility(1));
         Object.FindObjectOfType<GameManager>().RespawnPlayer();
         WeaponManager weapons = Object.FindObjectOfType<PlayerController>().GetComponent<WeaponManager>();
         Assert.Equal(new[] { "999", "20", "20" }, System.Array.ConvertAll(buttons, b => b.ammoText.text));
 
-        weapons.WeaponSwap();
+        Press(l => l.PlayerWeaponSwap());
         Object.FindObjectOfType<ButtonsListener>().PlayerWeaponFireAuto(true);
         Engine.Run(1.55f);
 
@@ -48,6 +52,8 @@ public class J9_WeaponsTests
         Assert.Equal(buttons[1].activeColor, buttons[1].buttonImage.color);
         Assert.Equal(buttons[0].inactiveColor, buttons[0].buttonImage.color);
         Assert.True(Count("Bullet") > 0);
+        Press(l => l.PlayerWeaponChange((int)WeaponManager.WeaponType.Explosive));
+        Assert.Equal(20, weapons.ActiveWeaponNum);
         NoErrors();
     }
 
