@@ -79,7 +79,8 @@ public class Bullet : MonoBehaviour
     /// <summary>
     /// Applies damage * coeff to what other belongs to and returns true when it counted as a hit.
     /// A shield gets RecieveDamage; a character gets TakeDamage and the special effect. Shields and
-    /// characters of the bullet's own team are passed through unless friendlyFire is set. Any other
+    /// characters of the bullet's own team are passed through unless friendlyFire is set; a heal
+    /// (negative damage) reaches characters of the bullet's own team only. Any other
     /// collider (walls, other bullets) counts as a hit only when hitObstacles is set. Each hit spawns
     /// the hit effect at point, and disableOnHit then stops a travelling bullet.
     /// </summary>
@@ -100,7 +101,7 @@ public class Bullet : MonoBehaviour
         }
         else if (characterStats != null)
         {
-            if (!friendlyFire && IsOwnTeam(characterStats.GetComponent<NetworkAgent>()))
+            if (damage < 0 ? !IsOwnTeam(characterStats.GetComponent<NetworkAgent>()) : !friendlyFire && IsOwnTeam(characterStats.GetComponent<NetworkAgent>()))
                 return false;
 
             characterStats.TakeDamage(damage * coeff, point, bulletType, playerId);

@@ -177,9 +177,35 @@ public class J10_ProjectilesTests
         CharacterStats wounded = Character("Wounded", 2, 2, new Vector3(20f, 0f, 5f), 1000f);
         wounded.TakeDamage(900f, Vector3.zero, Bullet.BulletType.Ballistic, 5);
 
-        beamPrefab.Spawn(medic).GetComponent<Bullet>().SetBullet(5, 5, -10f);
+        beamPrefab.Spawn(medic).GetComponent<Bullet>().SetBullet(5, 2, -10f);
         List<float> heals = ChangeTimes(wounded, 3f);
         Cadence(heals, 8, 0.3f);
         Assert.Equal(100f + 10f * heals.Count, wounded.currentHealth);
+    }
+
+    [Fact]
+    public void J10_AHealingBeamHealsADamagedAllyAndNotAnotherTeam()
+    {
+        Begin();
+        GameObject prefab = Engine.CreatePrefab("HealingBeam");
+        BeamHealing beam = prefab.AddComponent<BeamHealing>();
+        beam.lineRenderer = prefab.AddComponent<LineRenderer>();
+        beam.damage = -10f;
+        beam.maxLifeTime = 2f;
+        beam.lockAngle = 30f;
+        beam.shootDistance = 10f;
+        CharacterStats ally = Character("Ally", 2, 2, new Vector3(0f, 0f, 5f));
+        CharacterStats other = Character("Other", 3, 3, new Vector3(20f, 0f, 5f));
+        foreach (CharacterStats wounded in new[] { ally, other })
+        {
+            wounded.TakeDamage(50f, Vector3.zero, Bullet.BulletType.Ballistic, 3);
+            Transform medic = new GameObject("Medic").transform;
+            medic.position = wounded.transform.position - new Vector3(0f, 0f, 5f);
+            prefab.Spawn(medic).GetComponent<Bullet>().SetBullet(5, 2, -10f);
+        }
+        Engine.Run(2.5f);
+
+        Assert.Equal(100f, ally.currentHealth);
+        Assert.Equal(50f, other.currentHealth);
     }
 }
