@@ -162,16 +162,16 @@ public class NetworkAgent : PunBehaviour, IPunObservable
         {
             int newPlayerId = (int)stream.ReceiveNext();
             int newTeamId = (int)stream.ReceiveNext();
+            if (newPlayerId != playerId || newTeamId != teamId)
+            {
+                SetCharacter(newPlayerId, newTeamId);
+            }
             CurrentHealth = (float)stream.ReceiveNext();
             MaxHealth = (float)stream.ReceiveNext();
             ForceFieldScale = (float)stream.ReceiveNext();
             ActiveVeaponNum = (int)stream.ReceiveNext();
             WpRotAngle = (float)stream.ReceiveNext();
 
-            if (newPlayerId != playerId || newTeamId != teamId)
-            {
-                SetCharacter(newPlayerId, newTeamId);
-            }
             // Until the owner has set its health up there is nothing to apply.
             if (characterStats != null && MaxHealth > 0)
             {

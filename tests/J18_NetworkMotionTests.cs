@@ -134,4 +134,30 @@ public class J18_NetworkMotionTests
         Engine.Run(1f);
         Near(Tilted, Platform(remote).up, 0.05f);
     }
+
+    [Fact]
+    public void J18_ARemoteCopyShowsTheHealthOfItsFirstUpdate()
+    {
+        Begin();
+        Online("1", 10);
+        Hud();
+        GameObject remote = Off("Theirs");
+        remote.AddComponent<PhotonView>().ownerId = 2;
+        NetworkAgent agent = remote.AddComponent<NetworkAgent>();
+        CharacterStats stats = remote.AddComponent<CharacterStats>();
+        stats.maxHealth = 375f;
+        remote.AddComponent<ComponentFinder>();
+        remote.SetActive(true);
+        PhotonStream stream = new PhotonStream(true);
+        foreach (object value in new object[] { 2, 2, 120f, 375f, 1f, 0, 0f })
+        {
+            stream.SendNext(value);
+        }
+
+        agent.OnPhotonSerializeView(new PhotonStream(false, stream.ToArray()), new PhotonMessageInfo());
+        Engine.Run(2f / 60f);
+        Assert.Equal(120f, stats.currentHealth);
+        Assert.Equal(375f, stats.maxHealth);
+        NoErrors();
+    }
 }
