@@ -50,6 +50,7 @@ public class PlayerSpawner : PunBehaviour
     public static event PlayerTeamChange OnPlayerTeamChange;
 
     private GameObject localPlayer;
+    private bool localGame;
 
     public static GameMode MyGameMode { get { return myGameMode; } }
 
@@ -74,7 +75,7 @@ public class PlayerSpawner : PunBehaviour
         }
     }
 
-    public bool LocalGame { get { return PhotonNetwork.offlineMode; } }
+    public bool LocalGame { get { return localGame; } }
 
     void Awake()
     {
@@ -83,6 +84,7 @@ public class PlayerSpawner : PunBehaviour
         {
             PhotonNetwork.offlineMode = true;
         }
+        localGame = PhotonNetwork.offlineMode;
 
         myGameMode = gameMode;
         if (!PhotonNetwork.offlineMode && PhotonNetwork.room != null && PhotonNetwork.room.CustomProperties.ContainsKey(NetworkLauncher.ModeKey))

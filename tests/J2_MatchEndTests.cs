@@ -167,6 +167,18 @@ public class J2_MatchEndTests
     }
 
     [Fact]
+    public void J2_ADroppedConnectionInAnOfflineMatchLeavesNoNotice()
+    {
+        Begin();
+        GameManager gameManager = Load();
+
+        PhotonNetwork.Disconnect();
+
+        Assert.True(gameManager.GameIsOver);
+        Assert.False(PlayerPrefs.HasKey("DisconnectedMsg"));
+    }
+
+    [Fact]
     public void J2_RestartOnlyInLocalModesAfterItsCooldownThenShareAndRate()
     {
         Begin();
