@@ -176,6 +176,7 @@ public class BaseSpawner : MonoBehaviour
     {
         characterStats = GetComponent<CharacterStats>();
         networkAgent = GetComponent<NetworkAgent>();
+        networkAgent.SetCharacter(networkAgent.PlayerId, networkAgent.TeamId);
         forceField = GetComponentInChildren<ForceFieldNetworked>(true);
         startHealth = characterStats.maxHealth;
     }

@@ -1,4 +1,6 @@
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static J8J12;
 
@@ -143,6 +145,25 @@ public class J12_BasesAndSpawnersTests
         Players(1);
         Engine.Run(1f);
         Assert.Equal(3000f, hq.currentHealth, 1);
+    }
+
+    [Fact]
+    public void J12_ABasePlacedInTheSceneIsSearchableAndShowsItsHealthOnTheEnemyBaseBar()
+    {
+        Begin();
+        GameObject bar = GameObject.Find("EnemyBaseHealthSlider");
+        GameObject hq = Prefab("HQ", 3000f);
+        typeof(NetworkAgent).GetField("teamId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(hq.GetComponent<NetworkAgent>(), 777);
+        hq.AddComponent<WeaponManager>();
+        hq.AddComponent<BaseSpawnerEnemy>().ai = hq.AddComponent<Ai>();
+        BaseSpawnerEnemy placed = Object.Instantiate(hq).GetComponent<BaseSpawnerEnemy>();
+        Engine.Run(0.1f);
+
+        Damage(placed, 0.25f);
+        Assert.Equal(1, SearchableCharacter.CountSearchableCharacters(777, true));
+        Assert.True(bar.activeSelf);
+        Assert.Equal(0.75f, bar.GetComponentInChildren<Slider>().value);
+        NoErrors();
     }
 
     [Fact]
