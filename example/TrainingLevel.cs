@@ -204,6 +204,15 @@ public static class TrainingLevel
         timers.restartButton = restartButton;
         timers.restartTimerText = restartTimerText;
 
+        GameObject killRow = Engine.CreatePrefab("KillRow");
+        killRow.AddComponent<CanvasGroup>();
+        killRow.AddComponent<KillMessage>();
+        NetworkMsgVisualizer feed = Child(ui.transform, "MessageFeed").AddComponent<NetworkMsgVisualizer>();
+        feed.chatButton = Child(feed.transform, "ChatButton").AddComponent<Button>();
+        feed.killMessagePanelRegular = Child(feed.transform, "KillPanel").AddComponent<RectTransform>();
+        feed.killMessagePanelPlayer = Child(feed.transform, "PlayerKillPanel").AddComponent<RectTransform>();
+        feed.killRowPrefabRegular = feed.killRowPrefabMyFrag = feed.killRowPrefabMeFragged = killRow;
+
         if (beforeWake != null)
         {
             beforeWake(ui);

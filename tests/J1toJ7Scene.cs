@@ -44,8 +44,8 @@ static class J1J7Scene
     }
 
     /// <summary>
-    /// Loads the training level under this scene name, with the screens, ad manager, orbital
-    /// support button and message feed of the other game scenes, and runs until the first screen.
+    /// Loads the training level under this scene name, with the screens, ad manager and orbital
+    /// support button of the other game scenes, and runs until the first screen.
     /// </summary>
     public static GameManager Load(string scene = TrainingLevel.SceneName)
     {
@@ -62,15 +62,6 @@ static class J1J7Scene
             ui.AddComponent<AdManager>();
             OrbitalSupportButtonHelper orbital = Child("OrbitalSupportButton", ui).AddComponent<OrbitalSupportButtonHelper>();
             orbital.button = orbital.gameObject.AddComponent<Button>();
-
-            GameObject killRow = Engine.CreatePrefab("KillRow");
-            killRow.AddComponent<CanvasGroup>();
-            killRow.AddComponent<KillMessage>();
-            NetworkMsgVisualizer feed = Child("MessageFeed", ui).AddComponent<NetworkMsgVisualizer>();
-            feed.chatButton = Child("ChatButton", feed.gameObject).AddComponent<Button>();
-            feed.killMessagePanelRegular = Child("KillPanel", feed.gameObject).AddComponent<RectTransform>();
-            feed.killMessagePanelPlayer = Child("PlayerKillPanel", feed.gameObject).AddComponent<RectTransform>();
-            feed.killRowPrefabRegular = feed.killRowPrefabMyFrag = feed.killRowPrefabMeFragged = killRow;
         }));
         SceneManager.LoadScene(scene);
         Engine.Run(0.1f);

@@ -59,6 +59,22 @@ public class J2_MatchEndTests
     }
 
     [Fact]
+    public void J2_APlayerDeathInTheTrainingLevelUsesALifeAndOpensTheRespawnScreen()
+    {
+        Begin();
+        TrainingLevel.Load();
+        Engine.Run(0.1f);
+        Object.FindObjectOfType<GameManager>().RespawnPlayer();
+        Engine.Run(0.1f);
+        Kill(Player(), 777);
+        Engine.Run(0.1f);
+
+        Assert.Equal(ScreenType.GameRespawnUIPVE, Shown());
+        Assert.Equal(2, Object.FindObjectOfType<Director>().RespawnCount);
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void J2_NetworkModesRespawnAfterThreeOrTenSeconds()
     {
         foreach ((GameMode mode, int seconds) in new[] { (GameMode.Deathmatch, 3), (GameMode.CoopAssault, 10) })
