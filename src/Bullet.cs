@@ -101,7 +101,8 @@ public class Bullet : MonoBehaviour
         }
         else if (characterStats != null)
         {
-            if (damage < 0 ? !IsOwnTeam(characterStats.GetComponent<NetworkAgent>()) : !friendlyFire && IsOwnTeam(characterStats.GetComponent<NetworkAgent>()))
+            bool ownTeam = IsOwnTeam(characterStats.GetComponent<NetworkAgent>());
+            if (damage < 0 ? !ownTeam : !friendlyFire && ownTeam)
                 return false;
 
             characterStats.TakeDamage(damage * coeff, point, bulletType, playerId);

@@ -70,23 +70,9 @@ public class ButtonsListener : MonoBehaviour
         return playerWeaponManager;
     }
 
-    /// <summary>
-    /// The local player is the PlayerController whose NetworkAgent is under local control.
-    /// </summary>
     WeaponManager FindPlayerWeaponManager()
     {
-        PlayerController[] players = FindObjectsOfType(typeof(PlayerController)) as PlayerController[];
-        if (players == null)
-            return null;
-
-        for (int i = 0; i < players.Length; i++)
-        {
-            NetworkAgent networkAgent = players[i].GetComponent<NetworkAgent>();
-            if (networkAgent != null && networkAgent.LocalControl)
-            {
-                return players[i].GetComponent<WeaponManager>();
-            }
-        }
-        return null;
+        PlayerController player = PlayerController.FindLocalPlayer();
+        return player != null ? player.GetComponent<WeaponManager>() : null;
     }
 }

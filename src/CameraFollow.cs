@@ -20,7 +20,8 @@ public class CameraFollow : MonoBehaviour
     {
         if (player == null || !player.gameObject.activeInHierarchy)
         {
-            player = FindLocalPlayer();
+            PlayerController localPlayer = PlayerController.FindLocalPlayer();
+            player = localPlayer != null ? localPlayer.transform : null;
         }
 
         if (player == null)
@@ -35,19 +36,5 @@ public class CameraFollow : MonoBehaviour
         }
 
         transform.position = player.position + offset + joystickPosition * leadDistance;
-    }
-
-    static Transform FindLocalPlayer()
-    {
-        PlayerController[] players = FindObjectsOfType(typeof(PlayerController)) as PlayerController[];
-        for (int i = 0; i < players.Length; i++)
-        {
-            NetworkAgent networkAgent = players[i].GetComponent<NetworkAgent>();
-            if (networkAgent != null && networkAgent.LocalControl)
-            {
-                return players[i].transform;
-            }
-        }
-        return null;
     }
 }

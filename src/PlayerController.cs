@@ -83,6 +83,24 @@ public class PlayerController : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The local player is the PlayerController whose NetworkAgent is under local control; null when
+    /// the scene holds none.
+    /// </summary>
+    public static PlayerController FindLocalPlayer()
+    {
+        PlayerController[] players = FindObjectsOfType(typeof(PlayerController)) as PlayerController[];
+        for (int i = 0; i < players.Length; i++)
+        {
+            NetworkAgent networkAgent = players[i].GetComponent<NetworkAgent>();
+            if (networkAgent != null && networkAgent.LocalControl)
+            {
+                return players[i];
+            }
+        }
+        return null;
+    }
+
     void Repair()
     {
         if (characterStats != null)
