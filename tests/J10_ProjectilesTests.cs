@@ -164,14 +164,7 @@ public class J10_ProjectilesTests
         Engine.Frame();
         Assert.False(flameShot.gameObject.activeSelf);
 
-        GameObject beamPrefab = Engine.CreatePrefab("HealingBeam");
-        BeamHealing beam = beamPrefab.AddComponent<BeamHealing>();
-        beam.lineRenderer = beamPrefab.AddComponent<LineRenderer>();
-        beam.damage = -10f;
-        beam.maxLifeTime = 3f;
-        beam.lockAngle = 30f;
-        beam.hetEverySeconds = 0.3f;
-        beam.shootDistance = 10f;
+        GameObject beamPrefab = HealingBeamPrefab(3f);
         Transform medic = new GameObject("Medic").transform;
         medic.position = new Vector3(20f, 0f, 0f);
         CharacterStats wounded = Character("Wounded", 2, 2, new Vector3(20f, 0f, 5f), 1000f);
@@ -187,13 +180,7 @@ public class J10_ProjectilesTests
     public void J10_AHealingBeamHealsADamagedAllyAndNotAnotherTeam()
     {
         Begin();
-        GameObject prefab = Engine.CreatePrefab("HealingBeam");
-        BeamHealing beam = prefab.AddComponent<BeamHealing>();
-        beam.lineRenderer = prefab.AddComponent<LineRenderer>();
-        beam.damage = -10f;
-        beam.maxLifeTime = 2f;
-        beam.lockAngle = 30f;
-        beam.shootDistance = 10f;
+        GameObject prefab = HealingBeamPrefab(2f);
         CharacterStats ally = Character("Ally", 2, 2, new Vector3(0f, 0f, 5f));
         CharacterStats other = Character("Other", 3, 3, new Vector3(20f, 0f, 5f));
         foreach (CharacterStats wounded in new[] { ally, other })
@@ -207,5 +194,19 @@ public class J10_ProjectilesTests
 
         Assert.Equal(100f, ally.currentHealth);
         Assert.Equal(50f, other.currentHealth);
+    }
+
+    // A medic's beam: heals 10 every 0.3 s within 30 degrees and 10 units.
+    static GameObject HealingBeamPrefab(float lifeTime)
+    {
+        GameObject prefab = Engine.CreatePrefab("HealingBeam");
+        BeamHealing beam = prefab.AddComponent<BeamHealing>();
+        beam.lineRenderer = prefab.AddComponent<LineRenderer>();
+        beam.damage = -10f;
+        beam.maxLifeTime = lifeTime;
+        beam.lockAngle = 30f;
+        beam.hetEverySeconds = 0.3f;
+        beam.shootDistance = 10f;
+        return prefab;
     }
 }
