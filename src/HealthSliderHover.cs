@@ -75,11 +75,12 @@ public class HealthSliderHover : HealthSlider
         mainCamera = ObjectFinder.GetCamera();
         cameraTransform = mainCamera.transform;
 
-        // Destroy is deferred to the end of the frame, so the lines below still run with a null
-        // parent.
+        // Destroy is deferred to the end of the frame, so it returns at once: the name text stays
+        // under this object and goes with it.
         if (hpCanvasTr == null)
         {
             Destroy(gameObject);
+            return;
         }
 
         myTransform.SetParent(hpCanvasTr);
@@ -245,10 +246,20 @@ public class HealthSliderHover : HealthSlider
     void OnEnable()
     {
         // Coroutines are stopped on disable, so following must restart when the object is
-        // re-enabled after Initialize has run.
+        // re-enabled after Initialize has run, and so must a timed Show or chat icon cut short.
         if (!followCorRunning && initialized)
         {
             followOwnerCor = StartCoroutine(FollowOwner());
+        }
+
+        if (showCorRunning && maxLifeTime > 0f)
+        {
+            showCor = StartCoroutine(Show());
+        }
+
+        if (showChatIconCorRunning)
+        {
+            showChatIconCor = StartCoroutine(ShowChatIcon());
         }
 
         SettingsManager.OnThirdPersonModeChange += SetThirdPersonMode;
@@ -256,8 +267,10 @@ public class HealthSliderHover : HealthSlider
     
     void OnDisable()
     {
-        // Also ends Show and the chat icon without resetting their running flags.
+        // Also ends Show and the chat icon; their running flags stay set so OnEnable restarts them.
         StopAllCoroutines();
+
+        followCorRunning = false;
 
         SettingsManager.OnThirdPersonModeChange -= SetThirdPersonMode;
     }
@@ -274,6 +287,12 @@ public class HealthSliderHover : HealthSlider
                 if (!myTransform.gameObject.activeSelf)
                 {
                     myTransform.gameObject.SetActive(true);
+
+                    // DisableHealthSlider hid the name text on its own canvas with the bar.
+                    if (nameText != null)
+                    {
+                        textTransform.gameObject.SetActive(true);
+                    }
                 }
 
                 if (!showCorRunning)
@@ -283,8 +302,8 @@ public class HealthSliderHover : HealthSlider
                 else
                 {
                     // A hit during an active show keeps the one coroutine and restarts its
-                    // lifetime at full alpha.
-                    canvasGroup.alpha = 1f;
+                    // lifetime at maxAlpha.
+                    canvasGroup.alpha = maxAlpha;
                     lifeTime = 0f;
                 }
             }

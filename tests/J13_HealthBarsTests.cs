@@ -105,6 +105,45 @@ public class J13_HealthBarsTests
     }
 
     [Fact]
+    public void J13_TimedBarBringsBackItsNameAndKeepsAnInvisibleOwnerHidden()
+    {
+        Begin();
+        Hud();
+        GameObject prefab = HoverBarPrefab();
+        HealthSliderHover bar = prefab.GetComponent<HealthSliderHover>();
+        bar.nameText = Ui<Text>("Name", prefab.transform);
+        bar = Object.Instantiate(prefab).GetComponent<HealthSliderHover>();
+        bar.Initialize(new GameObject("Drone").transform, "Drone", false, 0f, 0);
+        Assert.False(bar.nameText.gameObject.activeSelf);
+
+        bar.SetValue(true, 50f, 100f);
+        Assert.True(bar.nameText.gameObject.activeSelf);
+        bar.SetInvisible(true);
+        bar.SetValue(true, 40f, 100f);
+        Assert.Equal(0f, bar.GetComponent<CanvasGroup>().alpha);
+    }
+
+    [Fact]
+    public void J13_TimedBarDisabledMidShowFollowsFadesAndHidesAgain()
+    {
+        Begin();
+        GameObject owner = new GameObject("Drone");
+        HealthSliderHover bar = HoverBar(PlayerSpawner.GameMode.Training, owner.transform, false);
+        bar.SetValue(true, 50f, 100f);
+        Engine.Run(0.5f);
+        GameObject canvas = bar.transform.parent.gameObject;
+        canvas.SetActive(false);
+        canvas.SetActive(true);
+
+        owner.transform.position = new Vector3(2f, 0f, 0f);
+        bar.SetValue(true, 40f, 100f);
+        Engine.Frame();
+        Near(new Vector3(960f + 0.1f * 540f / (float)System.Math.Tan(System.Math.PI / 6), 630f, 20f), bar.transform.position);
+        Engine.Run(2.5f);
+        Assert.False(bar.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void J13_TeamModeBarStaysAndParksBehindTheCamera()
     {
         Begin();
