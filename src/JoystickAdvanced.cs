@@ -301,6 +301,18 @@ public class JoystickAdvanced : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     {
         StopAllCoroutines();
 
+        // A finger still holding the joystick gets no OnPointerUp once it is disabled, so the
+        // axes, the touch and the camera steering are released here.
+        m_HorizontalVirtualAxis.Update(0f);
+        m_VerticalVirtualAxis.Update(0f);
+
+        touched = false;
+
         correctJoystickStart = false;
+
+        if (cameraFollow != null)
+        {
+            cameraFollow.joystickPosition = Vector3.zero;
+        }
     }
 }

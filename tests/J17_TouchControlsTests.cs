@@ -85,6 +85,22 @@ public class J17_TouchControlsTests
     }
 
     [Fact]
+    public void J17_DisablingAHeldJoystickReleasesIt()
+    {
+        PlayerController player = TrainingPlayer();
+        JoystickAdvanced stick = Object.FindObjectOfType<JoystickAdvanced>();
+        stick.OnPointerDown(Pointer(250f, 250f));
+        stick.OnDrag(Pointer(250f, 280f));
+        stick.gameObject.SetActive(false);
+
+        Vector3 start = player.transform.position;
+        Engine.Run(1f);
+        Near(start, player.transform.position);
+        Assert.False(JoystickAdvanced.touched);
+        Assert.Equal(Vector3.zero, Object.FindObjectOfType<CameraFollow>().joystickPosition);
+    }
+
+    [Fact]
     public void J17_AFrozenPlayerMovesSlowerByTheFreezePower()
     {
         PlayerController player = TrainingPlayer();
