@@ -34,7 +34,8 @@ public class LagCompensator : Photon.PunBehaviour, IPunObservable
         }
         else
         {
-            timePassed = (float)(PhotonNetwork.time - m_LastSerializeTime);
+            // Before the first send there is no last send to measure from.
+            timePassed = m_LastSerializeTime > 0 ? (float)(PhotonNetwork.time - m_LastSerializeTime) : 0f;
             serverPing = PhotonNetwork.GetPing() / 1000.0f;
             timePassed += serverPing;
             // The owner sends a position ahead of itself by the time since the last send plus
@@ -60,7 +61,8 @@ public class LagCompensator : Photon.PunBehaviour, IPunObservable
             realRotation = (UnityEngine.Quaternion)stream.ReceiveNext();
             myVelocity = (UnityEngine.Vector3)stream.ReceiveNext();
             syncTime = 0f;
-            syncDelay = (UnityEngine.Time.time - lastSynchronizationTime);
+            // The first packet has no earlier one, so it gets no gap.
+            syncDelay = lastSynchronizationTime > 0f ? (UnityEngine.Time.time - lastSynchronizationTime) : 0f;
             lastSynchronizationTime = UnityEngine.Time.time;
             // This extrapolates by the gap between packets. With velocityPredictionValue at 0,
             // nothing is added.

@@ -113,6 +113,22 @@ public class J18_NetworkMotionTests
     }
 
     [Fact]
+    public void J18_FirstUpdateIsNotExtrapolatedByTheTimeSinceStart()
+    {
+        Begin();
+        Online("1", 10);
+        GameObject owner = Ship("Mine", 1);
+        GameObject remote = Ship("Theirs", 2);
+        owner.GetComponent<LagCompensator>().myVelocity = new Vector3(1f, 0f, 0f);
+        remote.GetComponent<LagCompensator>().velocityPredictionValue = 1f;
+        Engine.Run(5f);
+        Sync(owner, remote);
+
+        Engine.Run(2f);
+        Near(Vector3.zero, remote.transform.position);
+    }
+
+    [Fact]
     public void J18_TiltFollowsThePlatformAngleOnlyWhileMoving()
     {
         Begin();
