@@ -122,6 +122,7 @@ public class MovingMetricsHelper : MonoBehaviour {
 
 		myTransform = transform;
 		networkTransformAgent = GetComponent<NetworkTransformAgent>();
+		photonTransformView = GetComponent<PhotonTransformView>();
 	}
 
 	IEnumerator findNetworkAgent() {
