@@ -34,6 +34,12 @@ public class NetworkScoreVisualizer : MonoBehaviour {
 	private int totalKills;
 	private int lastTotalKills;
 
+	private int totalDeaths;
+	private int lastTotalDeaths;
+
+	private int totalLevels;
+	private int lastTotalLevels;
+
 	private int playerId;
 	private int teamId;
 	private int playerScore;
@@ -82,6 +88,8 @@ public class NetworkScoreVisualizer : MonoBehaviour {
 		playersCount = networkScoreCounters.Count;
 		totalScore = 0;
 		totalKills = 0;
+		totalDeaths = 0;
+		totalLevels = 0;
 
 		if (teamBasedMode) {
 			playersCountTeamRed = 0;
@@ -96,6 +104,8 @@ public class NetworkScoreVisualizer : MonoBehaviour {
 
 			totalScore += playerScore;
 			totalKills += player.kills;
+			totalDeaths += player.deaths;
+			totalLevels += player.level;
 			
 			// A teamId other than 0 or 1 counts towards neither team.
 			if (teamBasedMode) {
@@ -109,13 +119,15 @@ public class NetworkScoreVisualizer : MonoBehaviour {
 		
 		// Redraws only when a count or total changes. The last values start at 0, so an empty game
 		// draws nothing on its first pass.
-		if (lastPlayerCount == playersCount && lastTotalScore == totalScore && lastTotalKills == totalKills && lastPlayersCountTeamRed == playersCountTeamRed && lastPlayersCountTeamBlue == playersCountTeamBlue) {
+		if (lastPlayerCount == playersCount && lastTotalScore == totalScore && lastTotalKills == totalKills && lastTotalDeaths == totalDeaths && lastTotalLevels == totalLevels && lastPlayersCountTeamRed == playersCountTeamRed && lastPlayersCountTeamBlue == playersCountTeamBlue) {
 			return;
 		}
 
 		lastPlayerCount = playersCount;
 		lastTotalScore = totalScore;
 		lastTotalKills = totalKills;
+		lastTotalDeaths = totalDeaths;
+		lastTotalLevels = totalLevels;
 		lastPlayersCountTeamRed = playersCountTeamRed;
 		lastPlayersCountTeamBlue = playersCountTeamBlue;
 		
