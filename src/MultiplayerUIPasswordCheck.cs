@@ -12,7 +12,7 @@ public class MultiplayerUIPasswordCheck : UISingleScreenBase
     NetworkLauncher networkLauncher;
 
     Image inputFieldImage;
-    Color wrongPasswordColor = new Color(255, 0, 0);
+    Color wrongPasswordColor = new Color(1f, 0f, 0f);
     Color defaultColor;
     float flasShowTime;
     float flasMaxShowTime = 0.5f;
