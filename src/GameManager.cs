@@ -650,7 +650,8 @@ public class GameManager : UIManager
     
     private void UpdateTimer()
     {
-        if (timeLeft <= 0)
+        // A match settled before the countdown ends keeps its result; the timer stops with it.
+        if (timeLeft <= 0 || gameOver)
             return;
 
         timeLeft -= Time.deltaTime;

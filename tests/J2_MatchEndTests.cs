@@ -45,6 +45,8 @@ public class J2_MatchEndTests
         }
         Assert.True(gameManager.GameIsOver);
         Assert.False(gameManager.Win);
+        Engine.Run(181f, 0.5f);
+        Assert.False(gameManager.Win);
 
         gameManager = Load();
         gameManager.RespawnPlayer();
