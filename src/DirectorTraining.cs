@@ -81,11 +81,11 @@ public class DirectorTraining : Director
         if (PhotonNetwork.isMasterClient)
         {
             spawnedObject = PhotonNetwork.InstantiateSceneObject(targetPrefab.name, spawnPos, Quaternion.identity, 0, null);
-        }
-        na = spawnedObject.GetComponent<NetworkAgent>();
-        if (na != null)
-        {
-            na.SetCharacter(777, 777);
+            na = spawnedObject.GetComponent<NetworkAgent>();
+            if (na != null)
+            {
+                na.SetCharacter(777, 777);
+            }
         }
     }
 

@@ -52,6 +52,21 @@ public class J6_TrainingMissionTests
     }
 
     [Fact]
+    public void J6_AClientThatIsNotTheMasterSpawnsNoTargetAndKeepsWaiting()
+    {
+        Begin();
+        TrainingLevel.Load();
+        PhotonNetwork.offlineMode = false;
+        Engine.Run(1f);
+        Assert.Empty(Targets());
+
+        PhotonNetwork.offlineMode = true;
+        Engine.Run(1f);
+        Assert.NotEmpty(Targets());
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void J6_TimerTakesTheTimeOfTheLevelInTheSceneName()
     {
         Begin();
