@@ -63,11 +63,11 @@ public class Spawner : MonoBehaviour
         if (PhotonNetwork.isMasterClient)
         {
             spawnedObject = PhotonNetwork.InstantiateSceneObject(enemyPrefab.name, barrelEndTransform.position, spownPointTransform.rotation, 0, null);
-        }
-        na = spawnedObject.GetComponent<NetworkAgent>();
-        if (na != null)
-        {
-            na.SetCharacter(playerId, teamId);
+            na = spawnedObject.GetComponent<NetworkAgent>();
+            if (na != null)
+            {
+                na.SetCharacter(playerId, teamId);
+            }
         }
         angle += 90;
         spownResource--;

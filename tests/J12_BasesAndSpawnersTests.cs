@@ -180,6 +180,7 @@ public class J12_BasesAndSpawnersTests
         gate.AddComponent<Spawner>().enemyPrefab = trooper;
         gate.SetActive(true);
         Engine.Run(3.5f);
+        gate.GetComponent<Spawner>().SpawnEnemy();
         Assert.Equal(0, Count("Trooper"));
 
         PhotonNetwork.offlineMode = true;
