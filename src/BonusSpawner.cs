@@ -34,6 +34,8 @@ public class BonusSpawner : MonoBehaviour
 
         // sum up the drop chances of all bonus prefabs
         totalDropChance = 0;
+        // each call returns only its own drops
+        bonusPack.Clear();
         foreach (BonusPrefab item in bonusPrefabs)
         {
             totalDropChance += item.dropChance;

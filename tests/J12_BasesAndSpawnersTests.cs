@@ -219,4 +219,16 @@ public class J12_BasesAndSpawnersTests
         Assert.InRange(dropped, 140, 260);
         Assert.InRange(Count("Ammo") / (float)dropped, 0.15f, 0.35f);
     }
+
+    [Fact]
+    public void J12_EachBonusPackHoldsOnlyItsOwnDrops()
+    {
+        Begin();
+        BonusSpawner bonuses = new GameObject("Carrier").AddComponent<BonusSpawner>();
+        bonuses.overallDropChance = 100f;
+        bonuses.bonusDropCount = 2;
+        bonuses.bonusPrefabs.Add(new BonusPrefab { bp = Engine.CreatePrefab("Ammo"), dropChance = 1 });
+        bonuses.GetBonusPack();
+        Assert.Equal(2, bonuses.GetBonusPack().Count);
+    }
 }
