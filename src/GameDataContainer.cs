@@ -24,8 +24,8 @@ public class GameDataContainer : MonoBehaviour {
     public SceneStats[] scenesStats;
 
     /// <summary>
-    /// These counts stay zero until FindComponents runs, so a lookup before the instance property
-    /// has run returns null for every id.
+    /// These counts stay zero until FindComponents runs (FillCollections also sets the scenes
+    /// count), so a lookup before the instance property has run returns null for every id.
     /// </summary>
     private int playerModelStatsCount = 0;
     private int weaponsStatsCount = 0;
@@ -80,6 +80,8 @@ public class GameDataContainer : MonoBehaviour {
             scenesStats[i] = sceneStat;
         }
 
+        // The rebuilt array replaces the one whose length FindComponents may already have cached.
+        scenesStatsCount = scenesStats.Length;
     }
 
     /// <summary>
@@ -164,8 +166,7 @@ public class GameDataContainer : MonoBehaviour {
     }
 
     /// <summary>
-    /// Uses the count cached in FindComponents, so scenes added by FillCollections after that are
-    /// not reachable by id.
+    /// Uses the count cached in FindComponents, or in FillCollections once it rebuilt the array.
     /// </summary>
     SceneStats GetSceneStatsInstance(int _id) {
 
@@ -179,7 +180,7 @@ public class GameDataContainer : MonoBehaviour {
     }
 
     /// <summary>
-    /// Caches array lengths once; arrays replaced later keep their old counts.
+    /// Caches array lengths once; FillCollections recounts the scenes array it replaces.
     /// </summary>
     void FindComponents() {
         // Set first so later calls through the instance property skip this work.

@@ -35,6 +35,17 @@ public class J5_GameDataTests
     }
 
     [Fact]
+    public void J5_LevelStatsAreServedAfterTheStartEvenWhenTheContainerWasReachedBefore()
+    {
+        Begin();
+        Container();
+        Assert.NotNull(GameDataContainer.instance);
+        Engine.Frame();
+
+        Assert.Equal(180, GameDataContainer.GetSceneStats(1).MaxGameTime);
+    }
+
+    [Fact]
     public void J5_IdPastTheEndGivesNull()
     {
         Begin();
