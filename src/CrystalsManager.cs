@@ -130,9 +130,9 @@ public class CrystalsManager : MonoBehaviour {
         tempStr = B64X.Encrypt(MakeString(_count), ep + MenuManager.EndState);
         PlayerPrefs.SetString(ppEKey, tempStr );
         PlayerPrefs.Save();
-        // This passes the experienceCount field, not _count. InstanceChangeExperienceCount sets
-        // that field before calling, but a direct set uses whatever the field held before.
-        ExperienceVisualizer.UpdateExperienceVisualisation( experienceCount, _localData);
+        // Shows the value just saved, also for a direct set, which leaves the experienceCount
+        // field as it was.
+        ExperienceVisualizer.UpdateExperienceVisualisation( _count, _localData);
     }
 
     public void InstanceChangeExperienceCount(int changeCount)

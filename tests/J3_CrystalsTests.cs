@@ -140,4 +140,17 @@ public class J3_CrystalsTests
         CrystalsManager.ReadCloudData("3.5");
         Assert.Equal(3.5f, ExperienceVisualizer.GetLevelFloat());
     }
+
+    [Fact]
+    public void J3_ASetOrCloudExperienceShowsItsOwnLevel()
+    {
+        Begin();
+        Load();
+        Text level = new GameObject("LevelText").AddComponent<Text>();
+        new GameObject("ExperienceVisualizer").AddComponent<ExperienceVisualizer>().levelText = level;
+        CrystalsManager.SetExperienceCount(ExperienceVisualizer.GetExpCount(2.5f));
+        Assert.Equal("3", level.text);
+        CrystalsManager.ReadCloudData("4.5");
+        Assert.Equal("5", level.text);
+    }
 }
