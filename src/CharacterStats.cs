@@ -83,6 +83,9 @@ public class CharacterStats : MonoBehaviour
 
     private bool dataMatching;
     private bool settedAlive;
+    // A disable before findElements finished stops it; OnEnable then starts it again.
+    private bool elementsFound;
+    private bool findElementsStopped;
 
     private void Awake()
     {
@@ -131,6 +134,11 @@ public class CharacterStats : MonoBehaviour
             }
         }
 
+        if (findElementsStopped)
+        {
+            findElementsStopped = false;
+            StartCoroutine(findElements());
+        }
         StartCoroutine(showSpownEffect());
 
     }
@@ -674,6 +682,7 @@ public class CharacterStats : MonoBehaviour
         {
             healthSlider.DestroyHealthSlider();
         }
+        findElementsStopped = !elementsFound;
         StopAllCoroutines();
     }
 
@@ -721,5 +730,6 @@ public class CharacterStats : MonoBehaviour
         {
             deathEffectBullet = deathEffectPrefab.GetComponent<Bullet>();
         }
+        elementsFound = true;
     }
 }
