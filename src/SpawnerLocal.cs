@@ -77,7 +77,7 @@ public class SpawnerLocal : MonoBehaviour
     void OnEnable()
     {
         ObjectPoolExtensions.CreatePool(flashPrefab, 5);
-        angle = transform.rotation.z;
+        angle = transform.rotation.eulerAngles.y;
         // Re-enabling cancels any pending cooldown and refills the resource, so spawning resumes
         // at once.
         StopAllCoroutines();
