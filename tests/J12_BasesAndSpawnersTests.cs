@@ -180,6 +180,7 @@ public class J12_BasesAndSpawnersTests
         gate.AddComponent<Spawner>().enemyPrefab = trooper;
         gate.SetActive(true);
         Engine.Run(3.5f);
+        gate.GetComponent<Spawner>().SpawnEnemy();
         Assert.Equal(0, Count("Trooper"));
 
         PhotonNetwork.offlineMode = true;
@@ -217,5 +218,17 @@ public class J12_BasesAndSpawnersTests
         Assert.Equal(0, dropped % 2);
         Assert.InRange(dropped, 140, 260);
         Assert.InRange(Count("Ammo") / (float)dropped, 0.15f, 0.35f);
+    }
+
+    [Fact]
+    public void J12_EachBonusPackHoldsOnlyItsOwnDrops()
+    {
+        Begin();
+        BonusSpawner bonuses = new GameObject("Carrier").AddComponent<BonusSpawner>();
+        bonuses.overallDropChance = 100f;
+        bonuses.bonusDropCount = 2;
+        bonuses.bonusPrefabs.Add(new BonusPrefab { bp = Engine.CreatePrefab("Ammo"), dropChance = 1 });
+        bonuses.GetBonusPack();
+        Assert.Equal(2, bonuses.GetBonusPack().Count);
     }
 }
