@@ -25,11 +25,15 @@ public class BeamFlameThrower : Bullet
         base.FindComponents();
 
         myTransform = GetComponent<Transform>();
-        flamePs = GetComponent<ParticleSystem>();
-        emissionModule = flamePs.emission;
-        // Keeps the authored emission rate so SetFlame(true) can restore it after it was set to
-        // zero.
-        startEmRate = emissionModule.rateOverTime.constant;
+        // A system set in the inspector is kept; otherwise the one on this object is used.
+        if (flamePs == null) flamePs = GetComponent<ParticleSystem>();
+        if (flamePs != null)
+        {
+            emissionModule = flamePs.emission;
+            // Keeps the authored emission rate so SetFlame(true) can restore it after it was set
+            // to zero.
+            startEmRate = emissionModule.rateOverTime.constant;
+        }
         SetFlame(false);
     }
 

@@ -209,4 +209,19 @@ public class J10_ProjectilesTests
         beam.shootDistance = 10f;
         return prefab;
     }
+
+    [Fact]
+    public void J10_AFlameKeepsItsInspectorParticleSystemOnAChildAndTurnsItOnAndOff()
+    {
+        Begin();
+        GameObject prefab = Engine.CreatePrefab("ChildFlame");
+        BeamFlameThrower flame = prefab.AddComponent<BeamFlameThrower>();
+        flame.flamePs = Part(prefab.transform, "Fire").AddComponent<ParticleSystem>();
+        flame.maxLifeTime = 1f;
+        ParticleSystem fire = prefab.Spawn(Vector3.zero, Quaternion.identity).GetComponentInChildren<ParticleSystem>();
+        Assert.Equal(10f, fire.emission.rateOverTime.constant);
+        Engine.Run(0.7f);
+        Assert.Equal(0f, fire.emission.rateOverTime.constant);
+        NoErrors();
+    }
 }
