@@ -181,8 +181,10 @@ public class Shooter : MonoBehaviour {
 
     public virtual void ActivateWeapon() {
         // Restarting the weapon drops any running shoot, light or cooldown coroutine before the
-        // leftover cooldown is resumed.
+        // leftover cooldown is resumed; their running flags are cleared with them.
         StopAllCoroutines();
+        shootCorRunning = false;
+        cooldownCorRunning = false;
 
         StartCooldown();
     }
@@ -242,8 +244,9 @@ public class Shooter : MonoBehaviour {
     public void StartFire() {
         if (slave) return;
         if (!isActiveAndEnabled) return;
-        // Remote copies of RPC-fired weapons must not fire on their own.
-        if (!networkAgent.LocalControl && shootByRPC) return;
+        // Remote copies of RPC-fired weapons must not fire on their own. A weapon without a
+        // NetworkAgent counts as locally controlled.
+        if (networkAgent != null && !networkAgent.LocalControl && shootByRPC) return;
 
         shooting = true;
 

@@ -91,14 +91,14 @@ public class ShooterBullet : Shooter {
 					}
 				} else {
 					// The bullets form an even fan across spreadY. With 3 bullets and spreadY 10,
-					// the yaw offsets are -5, 0 and 5 degrees.
-					barrelEndRotation = Quaternion.Euler(0, spreadY * ((bulletNum * 1f / (bulletsAtOnce * 1f - 1f)) - 0.5f), 0);
+					// the yaw offsets are -5, 0 and 5 degrees; a single bullet flies straight.
+					barrelEndRotation = Quaternion.Euler(0, bulletsAtOnce > 1 ? spreadY * ((bulletNum * 1f / (bulletsAtOnce * 1f - 1f)) - 0.5f) : 0, 0);
 				}
 
 				// An identity rotation means no direction was received, so the local spread is
 				// applied relative to the barrel. A received direction replaces the spread
 				// entirely.
-				barrelEndRotation = rpcBulletDir == Quaternion.identity ? barrelEndRotation * barrelEndTransform.rotation : rpcBulletDir;
+				barrelEndRotation = rpcBulletDir == Quaternion.identity ? barrelEndTransform.rotation * barrelEndRotation : rpcBulletDir;
 
 				// Vector3.zero means no position was received.
 				if (rpcBulletPos == Vector3.zero) {

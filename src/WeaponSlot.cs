@@ -151,9 +151,8 @@ public class WeaponSlot : MonoBehaviour
 			ammo = 0f;
 		}
 
-		// The cap test adds the change twice. For example, 150 plus 30 gives 180, the test sees
-		// 210, and ammo becomes 200.
-		if (_changeCount > 0 && (ammo + _changeCount) > 200)
+		// A gain is capped at 200. For example, 150 plus 30 gives 180, and 190 plus 30 gives 200.
+		if (_changeCount > 0 && ammo > 200)
 		{
 			ammo = 200;
 			_changeCount = 0f;
@@ -203,11 +202,13 @@ public class WeaponSlot : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Heat resets whenever the slot is disabled, and the button is cleared to match.
+	/// Heat and the overheat lock reset whenever the slot is disabled, and the button is cleared to
+	/// match.
 	/// </summary>
 	private void OnDisable()
 	{
 		StopAllCoroutines();
+		overHeat = false;
 		heatPercent = 0f;
 		heatPercentSmooth = 0f;
 		if (myButton != null)

@@ -227,4 +227,69 @@ public class J9_WeaponsTests
         Assert.Equal(0.075f, off.GetComponent<LineRenderer>().startWidth);
         Assert.True(on.enabled);
     }
+
+    [Fact]
+    public void J9_ASlotCapsGainedAmmoAt200AndADisabledSlotDropsItsOverheatLock()
+    {
+        Begin();
+        Gun("Blaster").shootHeat = 0.3f;
+        WeaponManager weapons = Weapons();
+        WeaponSlot[] slots = weapons.GetComponents<WeaponSlot>();
+        slots[1].ChangeAmmo(160f);
+        Assert.Equal(180, slots[1].GetAmmo());
+        slots[1].ChangeAmmo(30f);
+        Assert.Equal(200, slots[1].GetAmmo());
+
+        for (int shot = 0; shot < 4; shot++)
+        {
+            weapons.UpdateAmmo(-1f);
+        }
+        Engine.Frame();
+        Assert.False(slots[0].CanShoot());
+        slots[0].enabled = false;
+        slots[0].enabled = true;
+        Engine.Frame();
+        Assert.True(slots[0].CanShoot());
+    }
+
+    [Fact]
+    public void J9_AWeaponReinitialisedWhileFiringFiresAgainOnTheNextPress()
+    {
+        Begin();
+        WeaponManager weapons = Weapons();
+        WeaponSlot energy = weapons.GetComponents<WeaponSlot>()[1];
+        weapons.WeaponSwap();
+        weapons.StartFire(true);
+        Engine.Run(0.5f);
+        int ammo = energy.GetAmmo();
+        weapons.GetComponentInChildren<ShooterBullet>().ReInitialize();
+        weapons.StartFire(true);
+        Engine.Run(1f);
+        Assert.True(energy.GetAmmo() < ammo);
+    }
+
+    [Fact]
+    public void J9_ASingleBulletOfAnEvenFanFliesAlongTheBarrel()
+    {
+        Begin();
+        Gun("Blaster").chaoticSpread = false;
+        WeaponManager weapons = Weapons();
+        weapons.StartFire(true);
+        Vector3 barrel = weapons.GetComponentInChildren<ShooterBullet>().transform.Find("BarrelEnd").forward;
+        Assert.True(Vector3.Angle(barrel, Object.FindObjectOfType<BulletSlow>().transform.forward) < 0.01f);
+    }
+
+    [Fact]
+    public void J9_AGunUnderARootWithoutANetworkAgentFiresAsLocallyControlled()
+    {
+        Begin();
+        GameObject turret = new GameObject("Turret");
+        turret.SetActive(false);
+        GameObject beam = Part(turret.transform, "BulletStatic");
+        turret.AddComponent<ShooterBullet>().fireRate = 600;
+        turret.SetActive(true);
+        turret.GetComponent<ShooterBullet>().StartFire();
+        Assert.True(beam.activeSelf);
+        NoErrors();
+    }
 }
