@@ -253,7 +253,8 @@ public class WeaponManager : MonoBehaviour {
 		activeShooters.Clear();
 
 		// The seed depends on which extreme is wanted. Speeds 40 and 60 give 40 when the slowest
-		// is used and 60 otherwise. In slowest mode, a speed above 100 never replaces the seed.
+		// is used and 60 otherwise. In slowest mode, the first matching shooter always replaces the
+		// seed, so speeds above 100 are kept too.
 		if (bulletSpeedBySlowest)
 		{
 			shellSpeed = 100;
@@ -278,7 +279,7 @@ public class WeaponManager : MonoBehaviour {
 
 				if (bulletSpeedBySlowest)
 				{
-					shellSpeed = shooter.GetBulletSpeed() < shellSpeed ? shooter.GetBulletSpeed() : shellSpeed;
+					shellSpeed = shooter.GetBulletSpeed() < shellSpeed || activeShooters.Count == 1 ? shooter.GetBulletSpeed() : shellSpeed;
 				}
 				else
 				{
@@ -537,12 +538,13 @@ public class WeaponManager : MonoBehaviour {
 					
 					shooter.gameObject.SetActive(false);
 
-					// lastShooterType never changes from 0, so any non-special shooter with a
-					// non-zero id sets the flag.
-					if (shooter.weaponId != lastShooterType)
+					// The flag is set once a non-special shooter's id differs from the one
+					// before it; the first one has nothing to differ from.
+					if (shooters.Count > 1 && shooter.weaponId != lastShooterType)
 					{
 						haveMultipleShooters = true;
 					}
+					lastShooterType = shooter.weaponId;
 			}
 			shootersAll.Add(shooter);
 			shooter.WeaponIndex = i;
