@@ -36,6 +36,10 @@ public class ShooterSpecial : MonoBehaviour
     /// back from it before changing it.
     /// </summary>
     protected string ammoData;
+    /// <summary>
+    /// The running WaitForCooldown, so a bonus can end it without stopping the other coroutines.
+    /// </summary>
+    protected Coroutine cooldownCoroutine;
 
     public virtual bool Shoot(int _weaponId = -1)
     {
@@ -104,8 +108,10 @@ public class ShooterSpecial : MonoBehaviour
         }
 
         UpdateButton();
-        // Throws if no button matched, because myButton is still null here.
-        myButton.ResetCooldown();
+        if (myButton != null)
+        {
+            myButton.ResetCooldown();
+        }
     }
 
     public void ChangeRegenCooldownTime(float _coeff)
@@ -157,10 +163,10 @@ public class ShooterSpecial : MonoBehaviour
             yield return null;
         }
 
-        if (startAmmo < 999)
+        if (startAmmo < 999 && localControl)
         {
             // Reloads ammo from the encoded copy, so a direct change to the ammo field is
-            // overwritten here.
+            // overwritten here. Remote copies keep no copy and keep their ammo.
             ammoDecr = int.Parse(Assets.Scripts.Common.B64X.Decrypt(ammoData, PlayerSpawner.sessionId));
             ammo = ammoDecr;
         }
@@ -182,13 +188,14 @@ public class ShooterSpecial : MonoBehaviour
         }
         ammo = ammo + 1;
         UpdateButton();
-        // A bonus cancels a running cooldown. StopAllCoroutines also stops any firing or spawning
-        // coroutine on this component.
+        // A bonus cancels a running cooldown; a firing or spawning coroutine goes on.
         if (cooldown)
         {
-            StopAllCoroutines();
-            // Assumes a button exists whenever a cooldown is running.
-            myButton.ResetCooldown();
+            StopCoroutine(cooldownCoroutine);
+            if (myButton != null)
+            {
+                myButton.ResetCooldown();
+            }
             cooldown = false;
         }
     }
@@ -211,6 +218,15 @@ public class ShooterSpecial : MonoBehaviour
     protected virtual void FindComponents()
     {
         
+    }
+
+    protected virtual void OnEnable()
+    {
+        // A cooldown cut short by OnDisable runs again, so the weapon does not stay locked.
+        if (cooldown)
+        {
+            cooldownCoroutine = StartCoroutine(WaitForCooldown());
+        }
     }
 
     private void OnDisable()

@@ -27,8 +27,9 @@ public class ShooterSpecialBullet : ShooterSpecial
         StartCoroutine(FindNetworkAgent());
     }
 
-    private void OnEnable()
+    protected override void OnEnable()
     {
+        base.OnEnable();
         if (transformationAnimator != null)
         {
             // On enable, plays the arm/disarm animation once with no firing.
@@ -65,7 +66,7 @@ public class ShooterSpecialBullet : ShooterSpecial
             ammo -= 1;
             UpdateButton();
         }
-        StartCoroutine(WaitForCooldown());
+        cooldownCoroutine = StartCoroutine(WaitForCooldown());
         return true;
     }
 

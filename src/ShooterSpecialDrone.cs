@@ -56,7 +56,7 @@ public class ShooterSpecialDrone : ShooterSpecial
         StartCoroutine(SpawnCor());
         // The cooldown starts at once and runs alongside the spawning. It does not wait for all
         // drones to spawn.
-        StartCoroutine(WaitForCooldown());
+        cooldownCoroutine = StartCoroutine(WaitForCooldown());
         return true;
     }
 
@@ -72,7 +72,10 @@ public class ShooterSpecialDrone : ShooterSpecial
                 {
                     // Once the cap is hit, the rest of the spawns are dropped. Ammo for drones
                     // already spawned is still spent.
-                    myButton.VisualiseError();
+                    if (myButton != null)
+                    {
+                        myButton.VisualiseError();
+                    }
                     yield break;
                 }
             }

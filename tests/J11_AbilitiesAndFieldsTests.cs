@@ -126,6 +126,48 @@ public class J11_AbilitiesAndFieldsTests
     }
 
     [Fact]
+    public void J11_ABonusEndsTheCooldownButLetsTheBurstEndAndAReenabledWeaponRunsItsCooldownAgain()
+    {
+        ShooterSpecialBullet cls = Equipped().transform.Find("Special2").GetComponent<ShooterSpecialBullet>();
+        cls.shootingTime = 2f;
+        cls.graphicsEffect = Part(cls.transform, "Glow");
+        Assert.True(cls.Shoot());
+        Engine.Run(0.5f);
+        cls.RecieveBonusAmmo();
+        Engine.Run(5.5f);
+        Assert.False(cls.graphicsEffect.activeSelf);
+        Assert.Equal(0, Count("HealingField"));
+
+        Assert.True(cls.Shoot());
+        Engine.Run(0.5f);
+        cls.gameObject.SetActive(false);
+        cls.gameObject.SetActive(true);
+        Assert.False(cls.Shoot());
+        Engine.Run(1.1f);
+        Assert.True(cls.Shoot());
+        NoErrors();
+    }
+
+    [Fact]
+    public void J11_ARemoteCopysSpecialWeaponKeepsItsAmmoAndCoolsDown()
+    {
+        Begin();
+        Online();
+        ShooterSpecial melee = null;
+        Character("Remote", 2, 2, Vector3.zero, player: true, setup: go =>
+        {
+            go.AddComponent<PhotonView>().ownerId = 2;
+            melee = Part(go.transform, "Special3").AddComponent<ShooterSpecialBullet>();
+            melee.startAmmo = 3;
+            melee.regularCooldownTime = 0.5f;
+        });
+        Assert.True(melee.Shoot());
+        Engine.Run(0.6f);
+        Assert.True(melee.Shoot());
+        NoErrors();
+    }
+
+    [Fact]
     public void J11_TheFreezeFieldSlowsEnemiesAndPlayersForHalfTheTime()
     {
         Begin();
