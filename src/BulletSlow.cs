@@ -36,7 +36,7 @@ public class BulletSlow : Bullet
     protected Component myHalo;
 
     protected ParticleSystem.EmissionModule emission;
-    private float[] initialAlphas;
+    protected float[] initialAlphas;
 
     private Gradient gradient;
     private GradientAlphaKey[] initialAlphaKeys;
@@ -58,7 +58,7 @@ public class BulletSlow : Bullet
 
             // The previous shot's fade lowered the trail alphas, so they are restored from the
             // copy taken in FindComponents before the trail draws again.
-            if (makeCurveTrail) ResetTrailGradient();
+            if (initialAlphas != null) ResetTrailGradient();
         }
 
         UpdateManager.Register(this);
@@ -72,7 +72,7 @@ public class BulletSlow : Bullet
         UpdateManager.Unregister(this);
     }
 
-    private void ResetTrailGradient()
+    protected void ResetTrailGradient()
     {
         gradient = myTrailRenderer.colorGradient;
         tempAlphaKeys = gradient.alphaKeys;

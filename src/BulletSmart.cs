@@ -63,6 +63,9 @@ public class BulletSmart : BulletSlow
 
                 em.enabled = true;
             }
+
+            // The previous shot's fade lowered the trail alphas, so they are restored first.
+            if (initialAlphas != null) ResetTrailGradient();
         }
 
         if (homingSensitivity != 0f)
@@ -76,6 +79,7 @@ public class BulletSmart : BulletSlow
         yield return null;
 
         LockOnTarget = lockAngle > 0f ? FindNewTargetAdvanced() : FindNewTarget();
+        if (LockOnTarget != null) oneFrameAgo = LockOnTarget.position;
     }
 
 
@@ -96,8 +100,8 @@ public class BulletSmart : BulletSlow
             shellTimeToTarget = distanceToTarget / bulletSpeed;
 
 
-            // On the first locked frame oneFrameAgo can still be from an earlier shot, so that
-            // frame's lead can be off.
+            // oneFrameAgo is taken when the target is locked, so the first locked frame's lead is
+            // the target's own move too.
             targetPositionCorrected = LockOnTarget.position + targetSpeed * (shellTimeToTarget / Time.deltaTime) * 3f;
 
             if (heightCorrected)

@@ -73,9 +73,8 @@ public class FakeFastBullet : MonoBehaviour
 
 			if (trailChance < 1f)
 			{
-				// With a trailChance below 1 the trail appears half the time whatever the actual
-				// value is.
-				if (Random.Range(0, 2) > 0)
+				// With a trailChance below 1 the trail appears with that probability.
+				if (Random.Range(0f, 1f) < trailChance)
 				{
 					myTrailRenderer.enabled = true;
 
@@ -177,7 +176,8 @@ public class FakeFastBullet : MonoBehaviour
 			{
 				waitBeforeDestroyTime += Time.deltaTime;
 
-				if (fadeTime > 0f)
+				// A trail that this shot left off has nothing to fade.
+				if (fadeTime > 0f && myTrailRenderer.enabled)
 				{
 					alphaProp = 1f - waitBeforeDestroyTime / maxWaitBeforeDestroyTime;
 					for (int i = 0; i < tempAlphaKeys.Length; i++)

@@ -99,6 +99,43 @@ public class J10_ProjectilesTests
         Assert.False(mine.gameObject.activeSelf);
     }
 
+    static GameObject TrailedShot<T>(string name, float fadeTime, bool curve) where T : BulletSlow
+    {
+        GameObject prefab = Engine.CreatePrefab(name);
+        prefab.AddComponent<SphereCollider>().isTrigger = true;
+        prefab.AddComponent<TrailRenderer>().time = 0.2f;
+        T shot = prefab.AddComponent<T>();
+        shot.destroyWithDelay = true;
+        shot.trailDisappearTime = fadeTime;
+        shot.makeCurveTrail = curve;
+        shot.trailTransform = Part(prefab.transform, "Trail").transform;
+        shot.bulletSpeed = 20f;
+        shot.shootDistance = 5f;
+        return prefab;
+    }
+
+    [Fact]
+    public void J10_ShotsAndTracersWithADelayedDestroyFadeTheirTrailAndGoBackToThePool()
+    {
+        Begin();
+        GameObject[] prefabs = { TrailedShot<BulletSlow>("Faded", 0.2f, false), TrailedShot<BulletSlow>("Curved", 0f, true), TrailedShot<BulletSmart>("Missile", 0.2f, false), Engine.CreatePrefab("Tracer") };
+        FakeFastBullet tracer = prefabs[3].AddComponent<FakeFastBullet>();
+        tracer.fakeBullet = Part(prefabs[3].transform, "Body").transform;
+        tracer.fakeBullet.gameObject.AddComponent<TrailRenderer>();
+        tracer.fadeTime = 0.2f;
+        tracer.trailChance = 0f;
+        for (int i = 0; i < 2; i++)
+        {
+            foreach (GameObject prefab in prefabs)
+            {
+                prefab.Spawn(Vector3.zero).GetComponent<Bullet>()?.SetBullet(1, 1, 10f);
+            }
+            Engine.Run(1f);
+            Assert.All(prefabs, p => Assert.Equal(0, Count(p.name)));
+        }
+        NoErrors();
+    }
+
     [Fact]
     public void J10_AHomingBulletTurnsToTheNearestVisibleEnemyInItsCone()
     {
