@@ -37,6 +37,10 @@ public class BulletSphereDamage : Bullet
 
     private IEnumerator Hit()
     {
+        // Waits one frame so that SetBullet, right after the spawn, has set the shooter's ids and
+        // damage even when the hit falls at once.
+        yield return null;
+
         lifetime = 0f;
         // The hit falls 0.5 s before prewarmTime ends; the last 0.5 s are spent after the hit.
         while (lifetime < prewarmTime - 0.5f)
@@ -53,8 +57,8 @@ public class BulletSphereDamage : Bullet
             SetDamage(other, myTransform.position, 1f, false, false, false);
 
             hits++;
-            // The count goes up before the check, so up to maxHits + 1 colliders are damaged.
-            if (hits > maxHits) break;
+            // At most maxHits colliders are damaged.
+            if (hits >= maxHits) break;
         }
 
         lifetime = 0f;

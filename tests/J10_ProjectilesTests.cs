@@ -161,7 +161,7 @@ public class J10_ProjectilesTests
     }
 
     [Fact]
-    public void J10_AreaDamageHitsAtMostMaxHitsPlusOneColliders()
+    public void J10_AreaDamageHitsAtMostMaxHitsColliders()
     {
         Begin();
         GameObject prefab = Engine.CreatePrefab("Blast");
@@ -177,10 +177,28 @@ public class J10_ProjectilesTests
 
         Bullet shot = Shoot<Bullet>(prefab, Vector3.zero, 0f, 1, 1, 30f);
         Engine.Run(0.6f);
-        Assert.Equal(3, System.Array.FindAll(enemies, e => e.currentHealth == 70f).Length);
-        Assert.Equal(2, System.Array.FindAll(enemies, e => e.currentHealth == 100f).Length);
+        Assert.Equal(2, System.Array.FindAll(enemies, e => e.currentHealth == 70f).Length);
+        Assert.Equal(3, System.Array.FindAll(enemies, e => e.currentHealth == 100f).Length);
         Engine.Run(0.6f);
         Assert.False(shot.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void J10_AnAreaBlastThatHitsAtOnceHasItsShootersTeamAndDamage()
+    {
+        Begin();
+        GameObject prefab = Engine.CreatePrefab("Blast");
+        BulletSphereDamage blast = prefab.AddComponent<BulletSphereDamage>();
+        blast.maxHits = 5;
+        blast.prewarmTime = 0.5f;
+        blast.explosionRadius = 5f;
+        CharacterStats enemy = Character("Enemy", 2, 2, new Vector3(0f, 0f, 2f));
+        CharacterStats ally = Character("Ally", 3, 1, new Vector3(0f, 0f, -2f));
+
+        Shoot<Bullet>(prefab, Vector3.zero, 0f, 1, 1, 30f);
+        Engine.Run(0.1f);
+        Assert.Equal(70f, enemy.currentHealth);
+        Assert.Equal(100f, ally.currentHealth);
     }
 
     [Fact]
