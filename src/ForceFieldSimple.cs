@@ -21,7 +21,10 @@ public class ForceFieldSimple : ForceField
     {
         myTransform = transform;
         networkAgent = transform.root.GetComponent<NetworkAgent>();
-        networkAgent.ForceFieldSimple = this;
+        if (networkAgent != null)
+        {
+            networkAgent.ForceFieldSimple = this;
+        }
     }
 
     void OnEnable()

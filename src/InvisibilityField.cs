@@ -33,9 +33,9 @@ public class InvisibilityField : MonoBehaviour
 
     void OnEnable()
     {
-        StartCoroutine(ForceFieldLifetime());
-        // The id is read on each enable, so a pooled field uses its current owner.
+        // The id is read on each enable, before the cloak, so a pooled field uses its current owner.
         myPlayerId = cs.MySearchableCharacter.scPlayerId;
+        StartCoroutine(ForceFieldLifetime());
     }
 
     protected IEnumerator ForceFieldLifetime()
