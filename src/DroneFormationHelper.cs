@@ -5,13 +5,13 @@ public class DroneFormationHelper : MonoBehaviour {
 	DronePositionHelper[] dronePositionHelpers;
 	DronePositionHelper dronePositionHelper;
 	 
-	int dpsCount;
+	int dronePositionHelpersCount;
 
 	#region init
 
 	void OnEnable() {
 		dronePositionHelpers = GetComponentsInChildren<DronePositionHelper>();
-		dpsCount = dronePositionHelpers.Length;
+		dronePositionHelpersCount = dronePositionHelpers.Length;
 	}
 	#endregion
 
@@ -22,7 +22,7 @@ public class DroneFormationHelper : MonoBehaviour {
 	public Transform getFormationPosition(Transform droneTransform, bool rearPosition) {
 
 		// I know... bad code but simple and robust
-		for(int i=0;i<dpsCount;i++) {
+		for(int i=0;i<dronePositionHelpersCount;i++) {
 			dronePositionHelper = dronePositionHelpers[i];
 
 			// transform match
@@ -34,7 +34,7 @@ public class DroneFormationHelper : MonoBehaviour {
 				dronePositionHelper.droneTransform = droneTransform;
 				// Frees any other slot this drone held, so a drone never occupies two slots after
 				// switching side.
-				for(int j=0;j<dpsCount;j++) {
+				for(int j=0;j<dronePositionHelpersCount;j++) {
 					if((dronePositionHelpers[j].droneTransform == droneTransform) && (j != i)) {
 						dronePositionHelpers[j].droneTransform = null;
 					}
