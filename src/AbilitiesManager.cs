@@ -73,8 +73,7 @@ public class AbilitiesManager : MonoBehaviour
         if (networkAgent == null)
         {
             networkAgent = GetComponent<NetworkAgent>();
-            ComponentFinder cf = GetComponent<ComponentFinder>();
-            shootersSpecial = cf.ShootersSpecial();
+            shootersSpecial = GetComponent<ComponentFinder>().ShootersSpecial();
         }
         // Every ShooterSpecial is initialized each time this runs; numbers other than 1 to 3 are
         // initialized but never routed.
