@@ -22,8 +22,7 @@ public class BonusSpawner : MonoBehaviour
     void OnEnable()
     {
         // This runs on every enable, so each re-enable lifts the object one more unit.
-        Vector3 tempPos = new Vector3(transform.position.x, transform.position.y + 1, transform.position.z);
-        transform.position = tempPos;
+        transform.position = new Vector3(transform.position.x, transform.position.y + 1, transform.position.z);
     }
 
     public List<GameObject> GetBonusPack()
