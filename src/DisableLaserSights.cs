@@ -10,9 +10,7 @@ public class DisableLaserSights : MonoBehaviour
 
     public void DisableLS()
     {
-        LaserSightScript[] lss = GetComponentsInChildren<LaserSightScript>(true);
-
-        foreach (var ls in lss)
+        foreach (var ls in GetComponentsInChildren<LaserSightScript>(true))
         {
             ls.enabled = false;
             lr = ls.GetComponent<LineRenderer>();
