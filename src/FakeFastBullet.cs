@@ -21,7 +21,7 @@ public class FakeFastBullet : MonoBehaviour
 
 	private float hitDistance = 30f;
 	private float travelledDistance;
-	private float trDistrtDist;
+	private float distanceSinceCurveStep;
 	private float waitBeforeDestroyTime;
 	private float maxWaitBeforeDestroyTime;
 	private Transform myTransform;
@@ -133,9 +133,9 @@ public class FakeFastBullet : MonoBehaviour
 
 				if (makeCurveTrail)
 				{
-					if (trDistrtDist > curveStep)
+					if (distanceSinceCurveStep > curveStep)
 					{
-						trDistrtDist = 0f;
+						distanceSinceCurveStep = 0f;
 
 						if (curveTrail2d)
 						{
@@ -154,7 +154,7 @@ public class FakeFastBullet : MonoBehaviour
 							}
 						}
 					}
-					trDistrtDist += Time.deltaTime * fakeBuletSpeed;
+					distanceSinceCurveStep += Time.deltaTime * fakeBuletSpeed;
 				}
 			}
 			else
