@@ -18,7 +18,7 @@ public class InvisibilityField : MonoBehaviour
     HealthSlider hs;
     Transform forceFieldTransform;
     SearchableCharacter searchableCharacter;
-    ForceFieldNetworked ffn;
+    ForceFieldNetworked forceField;
 
     List<SearchableCharacter> searchableCharacters = new List<SearchableCharacter>();
 
@@ -87,10 +87,10 @@ public class InvisibilityField : MonoBehaviour
                     forceFieldTransform = cf.ForceField();
                     if (forceFieldTransform != null)
                     {
-                        ffn = forceFieldTransform.GetComponent<ForceFieldNetworked>();
-                        if (ffn != null)
+                        forceField = forceFieldTransform.GetComponent<ForceFieldNetworked>();
+                        if (forceField != null)
                         {
-                            ffn.SetInvisible(isInvisible);
+                            forceField.SetInvisible(isInvisible);
                         }
                     }
                 }
