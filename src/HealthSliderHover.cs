@@ -431,11 +431,11 @@ public class HealthSliderHover : HealthSlider
 
                 // The dot test rejects points behind the camera, which WorldToScreenPoint would
                 // otherwise mirror onto the screen. Borders allow a margin outside the screen so
-                // bars slide off edges. screenTopBorder is the lower limit since screen y grows
+                // bars slide off edges. screenBottomBorder is the lower limit since screen y grows
                 // upward.
                 if ((Vector3.Dot(cameraTransform.forward, directionToTarget) > 0f)
                     && screenPos.x < screenRightBorder && screenPos.x > screenLeftBorder
-                    && screenPos.y < screenBottomBorder && screenPos.y > screenTopBorder)
+                    && screenPos.y < screenTopBorder && screenPos.y > screenBottomBorder)
                 {
                     sliderParked = false;
 
@@ -533,8 +533,8 @@ public class HealthSliderHover : HealthSlider
 
         screenLeftBorder = -Screen.width / 8.3f;
         screenRightBorder = Screen.width * 1.2f;
-        screenTopBorder = -Screen.height / 8.3f;
-        screenBottomBorder = Screen.height * 1.2f;
+        screenBottomBorder = -Screen.height / 8.3f;
+        screenTopBorder = Screen.height * 1.2f;
     }
 
     private float coeff;
