@@ -149,14 +149,14 @@ public class GameManager : UIManager
     /// A non-positive time hides the timer panel and leaves timeLeft unchanged, so UpdateTimer
     /// keeps idling only while timeLeft stays at or below zero.
     /// </summary>
-    public void SetUpTimer(float mgt)
+    public void SetUpTimer(float gameTime)
     {
         if (timerPanel == null)
             return;
 
-        if (mgt > 0)
+        if (gameTime > 0)
         {
-            maxGameTime = mgt;
+            maxGameTime = gameTime;
             timeLeft = maxGameTime;
             timerCoolDown = 0;
             timerPanel.SetActive(true);
