@@ -25,10 +25,10 @@ public class FakeRocketFlyUp : MonoBehaviour {
 			// A pooled rocket would otherwise draw a streak from where it last flew.
 			trailRenderer.Clear();
 		}
-		StartCoroutine(WaitForLock());
+		StartCoroutine(FlyUp());
 	}
 	
-	protected IEnumerator WaitForLock () {
+	protected IEnumerator FlyUp () {
 		bulletSpeed = startSpeed;
 		
 		// Aiming 100 up but 2 forward keeps a slight forward tilt off vertical.
