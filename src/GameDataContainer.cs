@@ -220,7 +220,7 @@ public class GameDataContainer : MonoBehaviour {
 
                 if (_instance == null) {
 
-                    GameObject go = Instantiate(Resources.Load<GameObject>("GameDataContainer")) as GameObject;
+                    GameObject go = Instantiate(Resources.Load<GameObject>("GameDataContainer"));
                     _instance = go.GetComponent<GameDataContainer>();
                     go.name = "(singleton) " + typeof(GameDataContainer).ToString();
 

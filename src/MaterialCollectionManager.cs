@@ -134,7 +134,7 @@ public class MaterialCollectionManager : MonoBehaviour {
                 _instance = (MaterialCollectionManager)FindObjectOfType(typeof(MaterialCollectionManager));
 
                 if (_instance == null) {
-                    GameObject go = Instantiate(Resources.Load<GameObject>("MaterialCollectionManager")) as GameObject;
+                    GameObject go = Instantiate(Resources.Load<GameObject>("MaterialCollectionManager"));
                     _instance = go.GetComponent<MaterialCollectionManager>();
                     go.name = "(singleton) " + typeof(MaterialCollectionManager).ToString();
 
