@@ -163,8 +163,8 @@ public class NetworkMsgVisualizer : MonoBehaviour
 
         // Types below 7 are team-only: such a message from another team is dropped here before any
         // row or icon is created.
-        bool messageTypeTabbable = messageType < 7 ? false : true;
-        if (!messageTypeTabbable && PlayerSpawner.TeamId != senderTeamId)
+        bool messageForAllTeams = messageType < 7 ? false : true;
+        if (!messageForAllTeams && PlayerSpawner.TeamId != senderTeamId)
             return;
 
         // Without team modes every sender whose team id differs from the local one is shown as
