@@ -46,9 +46,7 @@ public static class RoomPropsDecoder {
 
 		// The enum cast does no range check, so an undefined number gives a GameMode with no named
 		// member.
-		PlayerSpawner.GameMode modeType = (PlayerSpawner.GameMode) modeInt;
-
-		return modeType;
+		return (PlayerSpawner.GameMode) modeInt;
 	}
 
 	public static string GetMapName (string mapId) {
