@@ -148,7 +148,7 @@ public class ShooterDrone : Shooter {
 
         // The queue limit is fireRate/30, capped at 5 and at least 1. Example: fireRate 90 gives
         // 3, and fireRate 20 gives 1.
-        maxBulletInQueue = (int) (fireRate / 30);
+        maxBulletInQueue = fireRate / 30;
         maxBulletInQueue = maxBulletInQueue < 5 ? maxBulletInQueue : 5;
         maxBulletInQueue = maxBulletInQueue == 0 ? 1 : maxBulletInQueue;
 
