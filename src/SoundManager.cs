@@ -12,7 +12,7 @@ public class SoundManager : MonoBehaviour {
                 if (_instance == null) {
                     Debug.Log("try to create");
                     // Spawns from the "Test" resource prefab, not one named after the class.
-                    GameObject go = Instantiate(Resources.Load<GameObject>("Test")) as GameObject;
+                    GameObject go = Instantiate(Resources.Load<GameObject>("Test"));
                     _instance = go.GetComponent<SoundManager>();
                     go.name = "(singleton) " + typeof(SoundManager).ToString();
 

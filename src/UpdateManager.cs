@@ -16,7 +16,7 @@ public class UpdateManager : MonoBehaviour {
                 _instance = (UpdateManager)FindObjectOfType(typeof(UpdateManager));
 
                 if (_instance == null) {
-                    GameObject go = Instantiate(Resources.Load<GameObject>("UpdateManager")) as GameObject;
+                    GameObject go = Instantiate(Resources.Load<GameObject>("UpdateManager"));
                     _instance = go.GetComponent<UpdateManager>();
                     go.name = "(singleton) " + typeof(UpdateManager).ToString();
 
