@@ -32,8 +32,7 @@ public class SpaceshipAnimationControl : MonoBehaviour {
 
         // Searches the whole root hierarchy, inactive included; the last "WeaponPlatform" found
         // wins.
-        Transform[] tms = transform.root.GetComponentsInChildren<Transform>(true);
-        foreach (Transform t in tms) {
+        foreach (Transform t in transform.root.GetComponentsInChildren<Transform>(true)) {
             switch (t.name) {
                 case "WeaponPlatform": {
                     weaponPlatform = t;
