@@ -17,7 +17,7 @@ public class ShooterSpecialBullet : ShooterSpecial
     public Animator transformationAnimator;
 
     private List<Shooter> shooters = new List<Shooter>();
-    private TargetingSystemEffect tge;
+    private TargetingSystemEffect targetingEffect;
     private int transformationAnimId;
     private float lifetime;
 
@@ -86,12 +86,12 @@ public class ShooterSpecialBullet : ShooterSpecial
         {
             if (disableGeAfterPrewarm)
             {
-                tge = graphicsEffect.GetComponent<TargetingSystemEffect>();
-                if (tge != null)
+                targetingEffect = graphicsEffect.GetComponent<TargetingSystemEffect>();
+                if (targetingEffect != null)
                 {
                     // Limits the targeting effect to the prewarm phase, so it ends when firing
                     // starts.
-                    tge.totalLifeTime = prewarmTime;
+                    targetingEffect.totalLifeTime = prewarmTime;
                 }
             }
             // Turning the effect off and on restarts it even if it was already active.
