@@ -511,9 +511,9 @@ public class WeaponManager : MonoBehaviour {
 
 			if (!characterStats.isActiveAndEnabled)
 			{
-				DisableLaserSights dls = weapons.GetComponent<DisableLaserSights>();
-				if (dls != null) {
-					dls.DisableLS();
+				DisableLaserSights laserSights = weapons.GetComponent<DisableLaserSights>();
+				if (laserSights != null) {
+					laserSights.DisableLS();
 				}
 			}
 		}
