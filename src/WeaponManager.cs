@@ -99,13 +99,13 @@ public class WeaponManager : MonoBehaviour {
 	/// Only the local player gets weapon slots. Everyone else is switched by id, and only a local
 	/// autopilot reads the saved weapon ids first.
 	/// </summary>
-	public void InitializePlayerWeaponManager(bool isPl, bool autoPilot)
+	public void InitializePlayerWeaponManager(bool isPlayer, bool autoPilot)
 	{
 		localControl = networkAgent.LocalControl;
 
 		if (localControl)
 		{
-			if (isPl)
+			if (isPlayer)
 			{
 				localControlPlayer = true;
 				// get last set weapon
