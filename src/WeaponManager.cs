@@ -397,12 +397,12 @@ public class WeaponManager : MonoBehaviour {
 		if (!localControlPlayer) { return; }
 		
 		// A pack adds 20 explosive and 20 energy ammo, or 24 each once the ammo bonus flag is set.
-		int eAmmo = 20;
-		int gAmmo = 20;
+		int energyAmmo = 20;
+		int explosiveAmmo = 20;
 
 		RecieveSpecialBonusAmmo(1, false);
-		UpdateAmmo(WeaponType.Explosive, gAmmo, false);
-		UpdateAmmo(WeaponType.Energy, eAmmo, false);
+		UpdateAmmo(WeaponType.Explosive, explosiveAmmo, false);
+		UpdateAmmo(WeaponType.Energy, energyAmmo, false);
 		if (characterStats != null)
 		{
 			characterStats.VisualiseBonus();
@@ -598,24 +598,24 @@ public class WeaponManager : MonoBehaviour {
 
 		// 999 makes the primary slot unlimited: WeaponSlot.ChangeAmmo returns early when ammo is
 		// 999 or more.
-		int pMaxAmmo = 999;
-		int eMaxAmmo = 20;
-		int gMaxAmmo = 20;
+		int primaryMaxAmmo = 999;
+		int energyMaxAmmo = 20;
+		int explosiveMaxAmmo = 20;
 		if (ammoBonusTemp)
 		{
-			eMaxAmmo = (int)((float)eMaxAmmo * 1.2f);
-			gMaxAmmo = (int)((float)gMaxAmmo * 1.2f);
+			energyMaxAmmo = (int)((float)energyMaxAmmo * 1.2f);
+			explosiveMaxAmmo = (int)((float)explosiveMaxAmmo * 1.2f);
 		}
 		weaponSlot = gameObject.AddComponent<WeaponSlot>();
-		weaponSlot.InitialiseWeaponSlot(WeaponType.Primary, primaryWeaponNum, GetActiveShooters(primaryWeaponNum), pMaxAmmo);
+		weaponSlot.InitialiseWeaponSlot(WeaponType.Primary, primaryWeaponNum, GetActiveShooters(primaryWeaponNum), primaryMaxAmmo);
 		weaponSlots.Add(weaponSlot);
 
 		weaponSlot = gameObject.AddComponent<WeaponSlot>();
-		weaponSlot.InitialiseWeaponSlot(WeaponType.Energy, energyWeaponNum, GetActiveShooters(energyWeaponNum), eMaxAmmo);
+		weaponSlot.InitialiseWeaponSlot(WeaponType.Energy, energyWeaponNum, GetActiveShooters(energyWeaponNum), energyMaxAmmo);
 		weaponSlots.Add(weaponSlot);
 
 		weaponSlot = gameObject.AddComponent<WeaponSlot>();
-		weaponSlot.InitialiseWeaponSlot(WeaponType.Explosive, explosiveWeaponNum, GetActiveShooters(explosiveWeaponNum), gMaxAmmo);
+		weaponSlot.InitialiseWeaponSlot(WeaponType.Explosive, explosiveWeaponNum, GetActiveShooters(explosiveWeaponNum), explosiveMaxAmmo);
 		weaponSlots.Add(weaponSlot);
 
 		ClearShooters();
