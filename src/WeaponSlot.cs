@@ -25,7 +25,7 @@ public class WeaponSlot : MonoBehaviour
 	private float overHeatTime;
 	private bool overHeat;
 	private float bulletsConsuption;
-	private int tempInt;
+	private int storedAmmo;
 	private string ammoData;
 	private bool dataMatching;
 	private Shooter shooter;
@@ -139,8 +139,8 @@ public class WeaponSlot : MonoBehaviour
 
 		// The stored copy is decoded before the change. If it no longer equals the plain field,
 		// the player is disconnected instead of the copy being updated.
-		tempInt = int.Parse(B64X.Decrypt(ammoData, PlayerSpawner.sessionId));
-		dataMatching = tempInt == (int)ammo;
+		storedAmmo = int.Parse(B64X.Decrypt(ammoData, PlayerSpawner.sessionId));
+		dataMatching = storedAmmo == (int)ammo;
 
 		ammo += _changeCount;
 
