@@ -29,10 +29,10 @@ public class SoundManager : MonoBehaviour {
     /// Calling this forces the singleton to exist.
     /// </summary>
     public static void testMessage(string msg) {
-        Instance.PlayMusicInternal(msg); //instance creates singleton
+        Instance.LogMessage(msg); //instance creates singleton
     }
 
-    private void PlayMusicInternal(string msg) {
+    private void LogMessage(string msg) {
         Debug.Log(msg);
     }
 
