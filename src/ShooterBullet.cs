@@ -15,7 +15,7 @@ public class ShooterBullet : Shooter {
 	public bool playRecoilAnimation = true;
 	private Quaternion rpcRotation;
 	private Vector3 rpcCoord;
-	private Coroutine lightCoroutone;
+	private Coroutine resetAnimationCor;
 	private float distanceToCamera;
 	private float lastShootTime;
 	private float dotToCamera = 1f;
@@ -173,7 +173,7 @@ public class ShooterBullet : Shooter {
 		}
 
 		if (myGameObject.activeSelf) {
-			lightCoroutone = StartCoroutine(LightCoroutone());
+			resetAnimationCor = StartCoroutine(ResetAnimationCor());
 		}
 
 		if (gunAudio != null && SettingsManager.enableSounds) {
@@ -194,8 +194,8 @@ public class ShooterBullet : Shooter {
 	public override void ActivateWeapon() {
 		base.ActivateWeapon();
 
-		if (lightCoroutone != null) {
-			StopCoroutine(lightCoroutone);
+		if (resetAnimationCor != null) {
+			StopCoroutine(resetAnimationCor);
 		}
 
 		FindNetworkAgent();
@@ -213,7 +213,7 @@ public class ShooterBullet : Shooter {
 		StartCooldown();
 	}
 
-	private System.Collections.IEnumerator LightCoroutone() {
+	private System.Collections.IEnumerator ResetAnimationCor() {
 		yield return shootFireWait;
 		ResetWeaponAnimation();
 	}

@@ -12,7 +12,7 @@ public class ShooterDrone : Shooter {
 
     public int dronePoolSize = 5;
 
-    private Coroutine lightCoroutone;
+    private Coroutine resetAnimationCor;
     private int bulletNumber;
 
     public override void CreatePool() {
@@ -60,7 +60,7 @@ public class ShooterDrone : Shooter {
 
         // StartCoroutine needs an active object. After shootFireWait, the recoil animation index
         // is reset to 0.
-        if (myGameObject.activeSelf) lightCoroutone = StartCoroutine(LightCoroutone());
+        if (myGameObject.activeSelf) resetAnimationCor = StartCoroutine(ResetAnimationCor());
 
         if (gunAudio != null && SettingsManager.enableSounds) {
             gunAudio.Play();
@@ -70,7 +70,7 @@ public class ShooterDrone : Shooter {
     public override void ActivateWeapon() {
         base.ActivateWeapon();
 
-        if (lightCoroutone != null) StopCoroutine(lightCoroutone);
+        if (resetAnimationCor != null) StopCoroutine(resetAnimationCor);
 
         FindNetworkAgent();
 
@@ -87,7 +87,7 @@ public class ShooterDrone : Shooter {
         StartCooldown();
     }
 
-    private IEnumerator LightCoroutone() {
+    private IEnumerator ResetAnimationCor() {
         yield return shootFireWait;
 
         ResetWeaponAnimation();
