@@ -352,8 +352,7 @@ public static class PhotonNetwork
     // Delivers a callback to every active PunBehaviour in the scene, skipping any that an earlier one destroyed.
     static void Send(System.Action<Photon.PunBehaviour> callback)
     {
-        Object[] found = Object.FindObjectsOfType(typeof(Photon.PunBehaviour));
-        foreach (Object o in found)
+        foreach (Object o in Object.FindObjectsOfType(typeof(Photon.PunBehaviour)))
         {
             Photon.PunBehaviour behaviour = (Photon.PunBehaviour)o;
             if (behaviour != null)
