@@ -43,10 +43,10 @@ public class J11_AbilitiesAndFieldsTests
         HealingField healing = field.AddComponent<HealingField>();
         healing.healingPower = 50f;
         healing.totalLifetime = 3f;
-        ShooterSpecialBullet cls = Part(player, "Special2").AddComponent<ShooterSpecialBullet>();
-        cls.prewarmTime = 0.1f;
-        cls.shootingTime = 0.3f;
-        GameObject gun = Part(cls.transform, "FieldGun");
+        ShooterSpecialBullet classAbility = Part(player, "Special2").AddComponent<ShooterSpecialBullet>();
+        classAbility.prewarmTime = 0.1f;
+        classAbility.shootingTime = 0.3f;
+        GameObject gun = Part(classAbility.transform, "FieldGun");
         Part(gun.transform, "BarrelEnd");
         ShooterBullet shooter = gun.AddComponent<ShooterBullet>();
         shooter.specialWeapon = true;
@@ -55,7 +55,7 @@ public class J11_AbilitiesAndFieldsTests
         shooter.fireRate = 300;
 
         ShooterSpecial melee = Part(player, "Special3").AddComponent<ShooterSpecialBullet>();
-        foreach (ShooterSpecial special in new[] { drones, cls, melee })
+        foreach (ShooterSpecial special in new[] { drones, classAbility, melee })
         {
             special.startAmmo = 3;
             special.regularCooldownTime = 1f;
@@ -113,13 +113,13 @@ public class J11_AbilitiesAndFieldsTests
     [Fact]
     public void J11_ASpecialWeaponSpendsAmmoRefusesDuringCooldownAndRegainsOneChargeWhenEmpty()
     {
-        ShooterSpecial cls = Equipped().transform.Find("Special2").GetComponent<ShooterSpecial>();
+        ShooterSpecial classAbility = Equipped().transform.Find("Special2").GetComponent<ShooterSpecial>();
         float[] waits = { 0.5f, 0.5f, 0.6f, 1.1f, 1.1f, 2f, 1.1f };
         bool[] uses = new bool[waits.Length];
         for (int i = 0; i < uses.Length; i++)
         {
             Engine.Run(waits[i]);
-            uses[i] = cls.Shoot();
+            uses[i] = classAbility.Shoot();
         }
         Assert.Equal(new[] { true, false, true, true, false, true, false }, uses);
         Assert.Equal("-", buttons[1].ammoText.text);
@@ -128,23 +128,23 @@ public class J11_AbilitiesAndFieldsTests
     [Fact]
     public void J11_ABonusEndsTheCooldownButLetsTheBurstEndAndAReenabledWeaponRunsItsCooldownAgain()
     {
-        ShooterSpecialBullet cls = Equipped().transform.Find("Special2").GetComponent<ShooterSpecialBullet>();
-        cls.shootingTime = 2f;
-        cls.graphicsEffect = Part(cls.transform, "Glow");
-        Assert.True(cls.Shoot());
+        ShooterSpecialBullet classAbility = Equipped().transform.Find("Special2").GetComponent<ShooterSpecialBullet>();
+        classAbility.shootingTime = 2f;
+        classAbility.graphicsEffect = Part(classAbility.transform, "Glow");
+        Assert.True(classAbility.Shoot());
         Engine.Run(0.5f);
-        cls.RecieveBonusAmmo();
+        classAbility.RecieveBonusAmmo();
         Engine.Run(5.5f);
-        Assert.False(cls.graphicsEffect.activeSelf);
+        Assert.False(classAbility.graphicsEffect.activeSelf);
         Assert.Equal(0, Count("HealingField"));
 
-        Assert.True(cls.Shoot());
+        Assert.True(classAbility.Shoot());
         Engine.Run(0.5f);
-        cls.gameObject.SetActive(false);
-        cls.gameObject.SetActive(true);
-        Assert.False(cls.Shoot());
+        classAbility.gameObject.SetActive(false);
+        classAbility.gameObject.SetActive(true);
+        Assert.False(classAbility.Shoot());
         Engine.Run(1.1f);
-        Assert.True(cls.Shoot());
+        Assert.True(classAbility.Shoot());
         NoErrors();
     }
 
