@@ -32,7 +32,7 @@ public class J12_BasesAndSpawnersTests
         spawner.bossPrefabs = new[] { Prefab("Boss", 50f, 15) };
     }
 
-    static void Assert4(int t1, int t2, int medics, int bosses)
+    static void AssertUnitCounts(int t1, int t2, int medics, int bosses)
     {
         Assert.Equal(new[] { t1, t2, medics, bosses }, new[] { Count("T1"), Count("T2"), Count("Medic"), Count("Boss") });
     }
@@ -54,7 +54,7 @@ public class J12_BasesAndSpawnersTests
         game.RespawnPlayer();
         BaseSpawnerEnemy hq = Base<BaseSpawnerEnemy>(777, new Vector3(0f, 0f, 30f), Units);
         Engine.Run(3.5f);
-        Assert4(3, 0, 0, 0);
+        AssertUnitCounts(3, 0, 0, 0);
         Assert.Equal(777, GameObject.Find("T1(Clone)").GetComponent<NetworkAgent>().TeamId);
 
         Damage(hq, 1f);
@@ -73,18 +73,18 @@ public class J12_BasesAndSpawnersTests
         BaseSpawnerEnemy hq = Base<BaseSpawnerEnemy>(777, Vector3.zero, Units);
         WeaponManager turret = hq.GetComponent<WeaponManager>();
         Engine.Run(12.5f);
-        Assert4(10, 0, 0, 0);
+        AssertUnitCounts(10, 0, 0, 0);
         Players(4);
         Engine.Run(3f);
-        Assert4(13, 0, 0, 0);
+        AssertUnitCounts(13, 0, 0, 0);
 
         Damage(hq, 0.5f);
         Engine.Run(2f);
-        Assert4(13, 2, 2, 1);
+        AssertUnitCounts(13, 2, 2, 1);
         Assert.Equal(0, turret.ActiveWeaponNum);
         Damage(hq, 0.2f);
         Engine.Run(2f);
-        Assert4(13, 3, 2, 2);
+        AssertUnitCounts(13, 3, 2, 2);
         Assert.Equal(1, turret.ActiveWeaponNum);
 
         hq.GetComponent<CharacterStats>().Repair();
@@ -96,9 +96,9 @@ public class J12_BasesAndSpawnersTests
             }
         }
         Engine.Run(220f, 0.25f);
-        Assert4(13, 0, 0, 0);
+        AssertUnitCounts(13, 0, 0, 0);
         Engine.Run(3f);
-        Assert4(13, 2, 2, 1);
+        AssertUnitCounts(13, 2, 2, 1);
         Players(1);
     }
 
@@ -110,17 +110,17 @@ public class J12_BasesAndSpawnersTests
         Players(3);
         BaseSpawnerAlly hq = Base<BaseSpawnerAlly>(0, Vector3.zero, Units);
         Engine.Run(3.5f);
-        Assert4(0, 0, 0, 0);
+        AssertUnitCounts(0, 0, 0, 0);
 
         Players(1);
         Engine.Run(14f);
-        Assert4(12, 0, 0, 0);
+        AssertUnitCounts(12, 0, 0, 0);
         Damage(hq, 0.5f);
         Engine.Run(2f);
-        Assert4(12, 2, 2, 0);
+        AssertUnitCounts(12, 2, 2, 0);
         Damage(hq, 0.2f);
         Engine.Run(1f);
-        Assert4(12, 3, 2, 1);
+        AssertUnitCounts(12, 3, 2, 1);
         Assert.Equal(1, hq.GetComponent<WeaponManager>().ActiveWeaponNum);
     }
 
