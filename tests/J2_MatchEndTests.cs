@@ -140,7 +140,7 @@ public class J2_MatchEndTests
         foreach (GameMode mode in new[] { GameMode.Training, GameMode.Defence })
         {
             Begin();
-            PlayerPrefs.SetInt("game_level1", 1);
+            PlayerPrefs.SetInt(TrainingLevel.SceneName, 1);
             if (mode == GameMode.Defence)
             {
                 Online(mode);
@@ -152,7 +152,7 @@ public class J2_MatchEndTests
 
             Assert.Equal("menu", SceneManager.GetActiveScene().name);
             Assert.Equal(mode != GameMode.Defence, gameManager.GameIsOver);
-            Assert.Equal(mode == GameMode.Defence ? 1 : 4, PlayerPrefs.GetInt("game_level1"));
+            Assert.Equal(mode == GameMode.Defence ? 1 : 4, PlayerPrefs.GetInt(TrainingLevel.SceneName));
             Assert.False(PlayerPrefs.HasKey("DisconnectedMsg"));
         }
     }
