@@ -24,7 +24,7 @@ public class BulletSlow : Bullet
     protected float waitBeforeDestroyTime;
     protected float maxWaitBeforeDestroyTime;
 
-    private float trailDistortDistance;
+    private float distanceSinceCurveStep;
     private float alphaProp;
     private int gradCount;
 
@@ -104,9 +104,9 @@ public class BulletSlow : Bullet
         {
             // Every curveStep units of travel the trail anchor jumps to a new random offset, which
             // gives the trail its wavy look.
-            if (trailDistortDistance > curveStep)
+            if (distanceSinceCurveStep > curveStep)
             {
-                trailDistortDistance = 0f;
+                distanceSinceCurveStep = 0f;
                 if (curveTrail2d)
                 {
                     trailTransform.localPosition = new Vector3(Random.Range(-curvePower, curvePower), Random.Range(-curvePower, curvePower), 0f);
@@ -116,7 +116,7 @@ public class BulletSlow : Bullet
                     trailTransform.localPosition = new Vector3(Random.Range(-curvePower, curvePower), 0f, 0f);
                 }
             }
-            trailDistortDistance += Time.deltaTime * bulletSpeed;
+            distanceSinceCurveStep += Time.deltaTime * bulletSpeed;
         }
 
         if (travelledDistance > shootDistance)
