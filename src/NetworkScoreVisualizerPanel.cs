@@ -62,7 +62,7 @@ public class NetworkScoreVisualizerPanel : MonoBehaviour {
 		// filled by index.
 		if (scoreRowsGo.Count<playersCount){
 			while (scoreRowsGo.Count<playersCount) {
-				scoreRow = Instantiate (scoreRowPrefab) as GameObject;
+				scoreRow = Instantiate (scoreRowPrefab);
 				scoreRowTransform = scoreRow.GetComponent<Transform>();
 				scoreRowTransform.SetParent(scorePanel, false);
 				scoreRowsGo.Add (scoreRow);

@@ -366,7 +366,7 @@ public class ObjectFinder : MonoBehaviour {
 
                 if (_instance == null) {
 
-                    GameObject go = Instantiate(Resources.Load<GameObject>("ObjectFinder")) as GameObject;
+                    GameObject go = Instantiate(Resources.Load<GameObject>("ObjectFinder"));
                     _instance = go.GetComponent<ObjectFinder>();
                     go.name = "(singleton) " + typeof(ObjectFinder).ToString();
                 }

@@ -113,7 +113,7 @@ public class ScoreManager : MonoBehaviour {
 
                 if (_instance == null) {
 
-                    GameObject go = Instantiate(Resources.Load<GameObject>("ScoreManager")) as GameObject;
+                    GameObject go = Instantiate(Resources.Load<GameObject>("ScoreManager"));
                     _instance = go.GetComponent<ScoreManager>();
                     go.name = "(singleton) " + typeof(ScoreManager).ToString();
 
