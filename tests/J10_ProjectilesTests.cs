@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
-using static J8J12;
+using static J8J12Scene;
 
 public class J10_ProjectilesTests
 {

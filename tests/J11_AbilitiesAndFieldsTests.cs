@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
 using Xunit;
-using static J8J12;
+using static J8J12Scene;
 
 public class J11_AbilitiesAndFieldsTests
 {

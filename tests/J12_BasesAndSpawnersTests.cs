@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static J8J12;
+using static J8J12Scene;
 
 public class J12_BasesAndSpawnersTests
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static J8J12;
+using static J8J12Scene;
 
 public class J8_CharacterHealthTests
 {

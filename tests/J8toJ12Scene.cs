@@ -9,7 +9,7 @@ using Object = UnityEngine.Object;
 /// What the J8-J12 tests share: a fresh game with the training level registered and a bare game
 /// scene, the room and its players, characters as their prefabs hold them, and shots.
 /// </summary>
-static class J8J12
+static class J8J12Scene
 {
     /// <summary>The console of the running test: the engine logs caught exceptions there as "Error:".</summary>
     public static StringWriter Log;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static J8J12;
+using static J8J12Scene;
 
 public class J9_WeaponsTests
 {
